@@ -1,0 +1,114 @@
+using System;
+using System.IO;
+using System.Xml.Linq;
+using MelvaLia;
+using Microsoft.Win32;
+using Xunit;
+
+namespace Tests.MelvaLiaTests
+{
+    public class InstallerTests
+    {
+        private static string NewFolder()
+        {
+            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "melvalia-" + Guid.NewGuid().ToString("N"))).FullName;
+        }
+
+        [Fact]
+        public void ZwcadInstallWritesTheProductKeyAndUninstallRemovesItWithTheListedFiles()
+        {
+            const string product = "MelvaLiaTestProduct";
+            var release = @"Software\ZWSOFT\ZWCAD\2024";
+            Registry.CurrentUser.CreateSubKey(release + @"\en-US").Close();
+            var folder = AppDomain.CurrentDomain.BaseDirectory;
+            var installer = new Installer(folder, new ProductAssembly
+            {
+                Name = product,
+                Information = new[] { new Information { Version = "2024", CadApp = "Zwcad", Path = "Tests.dll", CadCommand = "FIXTURECMD", LOADCTRLS = 2 } }
+            });
+            try
+            {
+                installer.Install(folder);
+
+                using (var key = Registry.CurrentUser.OpenSubKey(release + @"\en-US\Applications\" + product))
+                {
+                    Assert.Equal(Path.Combine(folder, "Tests.dll"), key.GetValue("LOADER"));
+                    Assert.Equal(2, key.GetValue("LOADCTRLS"));
+                    Assert.Equal(1, key.GetValue("MANAGED"));
+                    Assert.Equal(product, key.GetValue("DESCRIPTION"));
+                    Assert.Equal(new[] { "FIXTURECMD" }, key.OpenSubKey("Commands").GetValueNames());
+                    Assert.Equal("BT_CMDS", key.OpenSubKey("Groups").GetValue("BT_CMDS"));
+                }
+
+                var menuFolder = NewFolder();
+                File.WriteAllText(Path.Combine(menuFolder, "icon.png"), "png");
+                var cuix = Path.Combine(NewFolder(), product + ".cuix");
+                File.WriteAllText(cuix, "menu");
+                var list = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), product + ".txt");
+                File.WriteAllLines(list, new[] { cuix, menuFolder });
+
+                installer.Uninstall(product);
+
+                Assert.Null(Registry.CurrentUser.OpenSubKey(release + @"\en-US\Applications\" + product));
+                Assert.False(File.Exists(cuix));
+                Assert.False(Directory.Exists(menuFolder));
+                Assert.False(File.Exists(list));
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(release, false);
+            }
+        }
+
+        [Fact]
+        public void ProgecadAndActcadCopyThePluginTreeAndWriteBothManifests()
+        {
+            foreach (dynamic helper in new object[] { new ProgecadInstallationHelper(), new ActcadInstallationHelper() })
+            {
+                var source = NewFolder();
+                Directory.CreateDirectory(Path.Combine(source, "Support"));
+                File.WriteAllText(Path.Combine(source, "Product.dll"), "dll");
+                File.WriteAllText(Path.Combine(source, "Support", "Product.cuix"), "menu");
+                var mainFolder = NewFolder();
+
+                string pluginFolder = helper.CreatePluginMainFolder(mainFolder);
+                string subfolder = helper.CreatePluginSubfolder(pluginFolder, "Product");
+                helper.CopyDllsToPluginSubfolder(subfolder, source);
+                helper.CreateAndSaveEmptyXmlFile(mainFolder);
+                helper.CreateAndSaveFullXmlFile(subfolder, "Product");
+
+                Assert.Equal(Path.Combine(mainFolder, "ApplicationPlugins", "Product"), subfolder);
+                Assert.Equal("dll", File.ReadAllText(Path.Combine(subfolder, "Product.dll")));
+                Assert.Equal("menu", File.ReadAllText(Path.Combine(subfolder, "Support", "Product.cuix")));
+                Assert.Empty(XDocument.Load(Path.Combine(mainFolder, "PackageContents.xml")).Root.Element("Components").Elements());
+                var entry = XDocument.Load(Path.Combine(subfolder, "PackageContents.xml")).Root.Element("Components").Element("ComponentEntry");
+                Assert.Equal("Product.dll", entry.Attribute("ModuleName").Value);
+            }
+        }
+
+        [Fact]
+        public void AMissingInstallationJsonGivesErrorCode111()
+        {
+            var provider = new InstallerDataProvider(NewFolder());
+
+            var ex = Assert.Throws<AcadLoaderException>(() => provider.GetTransferObject());
+
+            Assert.Equal(111, ex.ErrCode);
+        }
+    }
+
+    /// <summary>
+    /// A command container that CadCommandExtractor reads from this test assembly.
+    /// </summary>
+    [TaldaLor.CadCommandContainer]
+    public class FixtureCommands
+    {
+        [CommandMethod("FIXTURECMD")]
+        public void Run() { }
+    }
+
+    public class CommandMethodAttribute : Attribute
+    {
+        public CommandMethodAttribute(string name) { }
+    }
+}
