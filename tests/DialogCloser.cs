@@ -9,14 +9,14 @@ namespace Tests
 {
     /// <summary>
     /// Closes the dialogs that the code under test opens (they block under Xvfb), recording each
-    /// one's caption. An optional action runs on a form first, e.g. to click its buttons. Create
+    /// one's type name (MessageBoxForm for a message box). An optional action runs on a form first, e.g. to click its buttons. Create
     /// it on the thread that shows the dialogs.
     /// </summary>
     internal sealed class DialogCloser : IDisposable
     {
         private readonly Timer _timer = new Timer { Interval = 200 };
         private readonly Func<Form, bool> _onForm;
-        public List<string> Captions { get; } = new List<string>();
+        public List<string> Closed { get; } = new List<string>();
 
         public DialogCloser(Func<Form, bool> onForm = null)
         {
@@ -27,7 +27,7 @@ namespace Tests
                 {
                     // The action returns true while it still works on the form.
                     if (_onForm != null && _onForm(form)) continue;
-                    Captions.Add(form.Text);
+                    Closed.Add(form.GetType().Name);
                     form.Close();
                 }
             };

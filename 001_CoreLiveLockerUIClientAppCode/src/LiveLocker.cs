@@ -9,7 +9,6 @@ using CoreLiveLockerUIClient.AppCode.Exceptions;
 using CoreLiveLockerUIClient.AppCode.Crypto;
 using CoreServiceDTO.Contracts;
 using CoreLiveLockerUIClient.UI;
-using CoreLiveLockerUIClient.DTO;
 using System.Text;
 
 namespace CoreLiveLockerUIClient.AppCode
@@ -37,7 +36,7 @@ namespace CoreLiveLockerUIClient.AppCode
         /// The GuidAttribute and machine identity must be available before any port is tried, or
         /// the constructor throws.
         /// </summary>
-        public LiveLocker(LockerClientInfoDTO info, Assembly entryAssembly, string eulafile)
+        public LiveLocker(RestApiClientInfo info, Assembly entryAssembly, string eulafile)
         {
 
             if (entryAssembly == null)
@@ -133,7 +132,7 @@ namespace CoreLiveLockerUIClient.AppCode
             // Only an active or unlockable trial that ends enabled records a last-use date. Every
             // other outcome clears the offline dates, so the offline period starts fresh next
             // time.
-            var isInTrialMode = TrialResponse.TrialStatus == TrialLicenseStatus.Active || TrialResponse.TrialStatus == TrialLicenseStatus.Unlockable;
+            var isInTrialMode = TrialResponse.TrialStatus == TrialLicenseStatus.TrialOngoing || TrialResponse.TrialStatus == TrialLicenseStatus.TrialUnconfirmed;
             if (enableLockerForm && isInTrialMode)
             {
                 _offline.SetLastUseDate();
@@ -211,7 +210,7 @@ namespace CoreLiveLockerUIClient.AppCode
         }
 
         /// <summary>
-        /// A Pending lock is first registered silently. If the lock status is then Locked, access
+        /// A NeedsRegister lock is first registered silently. If the lock status is then Ok, access
         /// is granted without the form. Otherwise the user decides through FrmLocker, and only
         /// DialogResult.OK grants access.
         /// </summary>
@@ -224,11 +223,11 @@ namespace CoreLiveLockerUIClient.AppCode
             try
             {
                 UpdateStatuses();
-                if (ClientInfo.LockStatus == LockStatus.Pending)
+                if (ClientInfo.LockStatus == LockStatus.NeedsRegister)
                 {
                     RegisterPermanentSilently();
                 }
-                if (ClientInfo.LockStatus == LockStatus.Locked)
+                if (ClientInfo.LockStatus == LockStatus.Ok)
                 {
                     return true;
                 }
@@ -245,7 +244,7 @@ namespace CoreLiveLockerUIClient.AppCode
 
         private void ResetLicenseAndTrialStatus()
         {
-            ClientInfo.LockStatus = LockStatus.None;
+            ClientInfo.LockStatus = LockStatus.NoLicense;
             TrialResponse = new TrialResponse();
         }
 
@@ -319,6 +318,8 @@ namespace CoreLiveLockerUIClient.AppCode
         /// </summary>
         private readonly int _threadSleepTime = 2000;
 
+        internal TrialResponse TrialResponse => _trialResponse;
+
         internal ServiceStatusReader(IClientInfoDTO clientInfo, TrialResponse trialResponse, MacAddressExtractor macAddressExtractor)
         {
             _clientInfo = clientInfo ?? throw new ArgumentNullException(nameof(clientInfo));
@@ -328,7 +329,7 @@ namespace CoreLiveLockerUIClient.AppCode
 
         /// <summary>
         /// The call is treated as successful only when both statuses are in the expected sets. A
-        /// null response counts as LockStatus.None with an empty TrialResponse.
+        /// null response counts as LockStatus.NoLicense with an empty TrialResponse.
         /// </summary>
         internal void DetermineStatuses(Func<IClientInfoDTO, Task<(AllStatusesDTO statusesDTO, CoreServiceDTO.ErrorDTO.ServiceErrorsContainer errors)>> call,
             LockStatus[] expectedLockStatuses,
@@ -343,7 +344,7 @@ namespace CoreLiveLockerUIClient.AppCode
                 var response = result.statusesDTO;
                 var sec = result.errors;
 
-                _clientInfo.LockStatus = response?.ClientInfo?.LockStatus ?? LockStatus.None;
+                _clientInfo.LockStatus = response?.ClientInfo?.LockStatus ?? LockStatus.NoLicense;
                 _trialResponse = response?.TrialResponse ?? new TrialResponse();
 
                 if (expectedLockStatuses.Contains(_clientInfo.LockStatus) && expectedTrialStatuses.Contains(_trialResponse.TrialStatus))
@@ -421,7 +422,7 @@ namespace CoreLiveLockerUIClient.AppCode
                 var response = result.statusesDTO;
                 var sec = result.errors;
 
-                _clientInfo.LockStatus = response != null ? response.LockStatus : LockStatus.None;
+                _clientInfo.LockStatus = response != null ? response.LockStatus : LockStatus.NoLicense;
                 if (expectedStatuses.Contains(_clientInfo.LockStatus))
                 {
                     return true;
@@ -449,7 +450,7 @@ namespace CoreLiveLockerUIClient.AppCode
                 return false;
             }
 
-            _clientInfo.LockStatus = LockStatus.None;
+            _clientInfo.LockStatus = LockStatus.NoLicense;
 
             tryOneMoreTime = true;
             if (DetermineLicenseStatus())
@@ -536,7 +537,7 @@ namespace CoreLiveLockerUIClient.AppCode
 
         private void ResetLicenseAndTrialStatus()
         {
-            _clientInfo.LockStatus = LockStatus.None;
+            _clientInfo.LockStatus = LockStatus.NoLicense;
             _trialResponse = new TrialResponse();
         }
 

@@ -26,9 +26,12 @@ namespace CoreLockerClientOperations
         {
             // The base address ends in a slash so that relative paths such as "License/status" are
             // appended after "rest_locker/" instead of replacing it.
+            // The setting LOCKER_SERVICE_HOST (scheme and host, e.g. http://localhost) points the
+            // client at another server; unset, the service host named here is used.
+            var host = Environment.GetEnvironmentVariable("LOCKER_SERVICE_HOST") ?? "https://services.licensing.example";
             _client = new HttpClient
             {
-                BaseAddress = new Uri($"https://services.licensing.example:{(int)port}/rest_locker/")
+                BaseAddress = new Uri($"{host}:{(int)port}/rest_locker/")
             };
 
             // Each request sets its own content type. No Accept header is sent.

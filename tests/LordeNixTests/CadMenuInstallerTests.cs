@@ -35,7 +35,7 @@ namespace Tests.LordeNixTests
                 installer.InstallMenus();
                 installer.InstallFilesToSupport();
                 // Only the two success messages: no copy failed.
-                Assert.Equal(2, closer.Captions.Count);
+                Assert.Equal(new[] { "MessageBoxForm", "MessageBoxForm" }, closer.Closed);
             }
 
             var menuPath = Path.Combine(menuFolder, product + ".cuix");
