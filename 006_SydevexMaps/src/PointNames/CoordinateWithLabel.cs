@@ -24,7 +24,7 @@ namespace Sydevex.Maps.PointNames
 
 		private static Font Font = new Font("Arial", 10f, GraphicsUnit.Point);
 
-		private static Graphics g = new PrintDocument().PrinterSettings.CreateMeasurementGraphics();
+		private static Graphics g = Graphics.FromImage(new Bitmap(1, 1));
 
 		internal int Index { get; private set; }
 
@@ -92,7 +92,7 @@ namespace Sydevex.Maps.PointNames
 			this.Calculate();
 		}
 
-		public override bool Equals(object obj)
+		public new bool Equals(object obj)
 		{
 			CoordinateWithLabel coordinateWithLabel = obj as CoordinateWithLabel;
 			if (coordinateWithLabel != null)
@@ -102,7 +102,7 @@ namespace Sydevex.Maps.PointNames
 			return false;
 		}
 
-		public override int GetHashCode()
+		public new int GetHashCode()
 		{
 			// Hashes the coordinate and the label, matching Equals, so two labels on the same
 			// point stay distinct keys.
