@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Xml.Linq;
 using MelvaLia;
 using Microsoft.Win32;
@@ -24,7 +25,7 @@ namespace Tests.MelvaLiaTests
             var installer = new Installer(folder, new ProductAssembly
             {
                 Name = product,
-                Information = new[] { new Information { Version = "2024", CadApp = "Zwcad", Path = "Tests.dll", CadCommand = "FIXTURECMD", LOADCTRLS = 2 } }
+                Information = new[] { new Information { Version = "2024", CadApp = "Zwcad", Path = "KtimaDGM.dll", CadCommand = "KTIMACHECK", LOADCTRLS = 2 } }
             });
             try
             {
@@ -32,11 +33,11 @@ namespace Tests.MelvaLiaTests
 
                 using (var key = Registry.CurrentUser.OpenSubKey(release + @"\en-US\Applications\" + product))
                 {
-                    Assert.Equal(Path.Combine(folder, "Tests.dll"), key.GetValue("LOADER"));
+                    Assert.Equal(Path.Combine(folder, "KtimaDGM.dll"), key.GetValue("LOADER"));
                     Assert.Equal(2, key.GetValue("LOADCTRLS"));
                     Assert.Equal(1, key.GetValue("MANAGED"));
                     Assert.Equal(product, key.GetValue("DESCRIPTION"));
-                    Assert.Equal(new[] { "FIXTURECMD" }, key.OpenSubKey("Commands").GetValueNames());
+                    Assert.Equal(new[] { "KTIMACHECK", "KTIMAIMPORTSETTINGS" }, key.OpenSubKey("Commands").GetValueNames().OrderBy(n => n));
                     Assert.Equal("BT_CMDS", key.OpenSubKey("Groups").GetValue("BT_CMDS"));
                 }
 
@@ -95,20 +96,5 @@ namespace Tests.MelvaLiaTests
 
             Assert.Equal(111, ex.ErrCode);
         }
-    }
-
-    /// <summary>
-    /// A command container that CadCommandExtractor reads from this test assembly.
-    /// </summary>
-    [TaldaLor.CadCommandContainer]
-    public class FixtureCommands
-    {
-        [CommandMethod("FIXTURECMD")]
-        public void Run() { }
-    }
-
-    public class CommandMethodAttribute : Attribute
-    {
-        public CommandMethodAttribute(string name) { }
     }
 }

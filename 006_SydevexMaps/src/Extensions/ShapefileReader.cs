@@ -136,7 +136,7 @@ namespace Sydevex.Maps.Extensions
         /// Gets a generic list of all available encodings, ordered by name.
         /// </summary>
         /// <returns></returns>
-        private static List<string> GetEncodings()
+        public static List<string> GetEncodings()
         {
             return Encoding.GetEncodings().Select(x => x.Name).OrderBy(x => x).ToList();
         }
@@ -149,7 +149,7 @@ namespace Sydevex.Maps.Extensions
         /// <param name="encoding"></param>
         /// <returns></returns>
 
-        private static bool ContainsInvalidCharacters(string file, string encoding)
+        public static bool ContainsInvalidCharacters(string file, string encoding)
         {
             // A value counts as invalid when it holds any character outside Latin and Greek
             // letters, digits and the listed punctuation; accented Greek ranges are included.
@@ -179,7 +179,7 @@ namespace Sydevex.Maps.Extensions
             return false;
         }
 
-        private static FeatureDataSet GetDataSet(ShapeFile shp, Polygon geomPolygon = null)
+        public static FeatureDataSet GetDataSet(ShapeFile shp, Polygon geomPolygon = null)
         {
             FeatureDataSet ds = new FeatureDataSet();
             // Unbounded envelope so the query returns every feature in the file.
