@@ -21,52 +21,43 @@ namespace CoreLiveLockerUIClient.AppCode
 
         private void RegisterPermanentSilently()
         {
-            DetermineLicenseStatus(_service.RegisterPermanentAsync<RestApiClientInfo>, ErrorCode.RegisterPermanentSilently, LockStatus.Ok);
+            CallService(() => _statusReader.DetermineLicenseStatus<RestApiClientInfo>(_service.RegisterPermanentAsync<RestApiClientInfo>, LockStatus.Ok), ErrorCode.RegisterPermanentSilently);
         }
 
         internal void RegisterPermanent()
         {
-            DetermineLicenseStatus(_service.RegisterPermanentAsync<RestApiClientInfo>, ErrorCode.RegisterPermanent, LockStatus.Ok);
+            CallService(() => _statusReader.DetermineLicenseStatus<RestApiClientInfo>(_service.RegisterPermanentAsync<RestApiClientInfo>, LockStatus.Ok), ErrorCode.RegisterPermanent);
         }
 
         internal void ParkCurrentMachine()
         {
-            DetermineLicenseStatus(_service.ParkCurrentMachineAsync<RestApiClientInfo>, ErrorCode.ParkCurrentMachine, LockStatus.NeedsRegister);
+            CallService(() => _statusReader.DetermineLicenseStatus<RestApiClientInfo>(_service.ParkCurrentMachineAsync<RestApiClientInfo>, LockStatus.NeedsRegister), ErrorCode.ParkCurrentMachine);
         }
 
         internal void ParkNonCurrentMachines()
         {
-            DetermineLicenseStatus(_service.ParkNonCurrentMachineAsync<RestApiClientInfo>, ErrorCode.ParkNonCurrentMachines, LockStatus.NeedsRegister, LockStatus.Ok);
+            CallService(() => _statusReader.DetermineLicenseStatus<RestApiClientInfo>(_service.ParkNonCurrentMachineAsync<RestApiClientInfo>, LockStatus.NeedsRegister, LockStatus.Ok), ErrorCode.ParkNonCurrentMachines);
         }
 
         internal void SendConfirmationEmail()
         {
-            DetermineTrialResponse(_service.SendConfirmationEmailAsync, ErrorCode.SendConfirmationEmail, TrialLicenseStatus.TrialUnconfirmed);
+            CallService(() => _statusReader.DetermineTrialResponse(_service.SendConfirmationEmailAsync, TrialLicenseStatus.TrialUnconfirmed), ErrorCode.SendConfirmationEmail);
         }
 
         internal void ConfirmTrialCode()
         {
-            DetermineTrialResponse(_service.ConfirmTrialCodeAsync, ErrorCode.ConfirmTrialCode, TrialLicenseStatus.TrialOngoing);
+            CallService(() => _statusReader.DetermineTrialResponse(_service.ConfirmTrialCodeAsync, TrialLicenseStatus.TrialOngoing), ErrorCode.ConfirmTrialCode);
         }
 
-        private void DetermineLicenseStatus(Func<IClientInfoDTO, System.Threading.Tasks.Task<(RestApiClientInfo, CoreServiceDTO.ErrorDTO.ServiceErrorsContainer)>> call, ErrorCode code, params LockStatus[] expectedStatuses)
+        /// <summary>
+        /// Runs one status reader call and takes the trial response it kept; on an exception the
+        /// statuses are reset and the operation's error code shown.
+        /// </summary>
+        private void CallService(Action call, ErrorCode code)
         {
             try
             {
-                _statusReader.DetermineLicenseStatus(call, expectedStatuses);
-                TrialResponse = _statusReader.TrialResponse;
-            }
-            catch (Exception ex)
-            {
-                HandleServiceExceptions(ex, code);
-            }
-        }
-
-        private void DetermineTrialResponse(Func<IClientInfoDTO, System.Threading.Tasks.Task<(TrialResponse, CoreServiceDTO.ErrorDTO.ServiceErrorsContainer)>> call, ErrorCode code, params TrialLicenseStatus[] expectedStatuses)
-        {
-            try
-            {
-                _statusReader.DetermineTrialResponse(call, expectedStatuses);
+                call();
                 TrialResponse = _statusReader.TrialResponse;
             }
             catch (Exception ex)
