@@ -129,15 +129,15 @@ namespace CoreLiveLockerUIClient.AppCode
                 enableLockerForm = false;
             }
 
-            // Only an active or unlockable trial that ends enabled records a last-use date. Every
-            // other outcome clears the offline dates, so the offline period starts fresh next
-            // time.
+            // Only an active or unlockable trial that ends enabled records a last-use date. Any
+            // other outcome with the server reached clears the offline dates, so the offline
+            // period starts fresh next time; offline, the stored period is kept.
             var isInTrialMode = TrialResponse.TrialStatus == TrialLicenseStatus.TrialOngoing || TrialResponse.TrialStatus == TrialLicenseStatus.TrialUnconfirmed;
             if (enableLockerForm && isInTrialMode)
             {
                 _offline.SetLastUseDate();
             }
-            else
+            else if (isConnected)
             {
                 _offline.ResetDates();
             }
@@ -511,7 +511,7 @@ namespace CoreLiveLockerUIClient.AppCode
                 }
 
                 ResetLicenseAndTrialStatus();
-                ShowServiceErrorMessage(ErrorCode.DetermineLicenseStatus, sec);
+                ShowServiceErrorMessage(ErrorCode.DetermineTrialStatus, sec);
 
                 return false;
             }

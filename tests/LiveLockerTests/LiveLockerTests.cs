@@ -60,18 +60,20 @@ namespace Tests.LiveLockerTests
         public void WithoutAServerUnlockApplicationOpensTheOfflineWindow()
         {
             TimeFile.Serialize(null, null);
-            using (new DialogCloser())
+            using (var closer = new DialogCloser())
             {
-                var locker = NewLocker();
+                Assert.True(NewLocker().UnlockApplication());
+                Assert.Contains("MessageBoxForm", closer.Closed);
+                var (expiration, lastUse) = TimeFile.Deserialize();
+                Assert.InRange(expiration.Value, DateTime.Now.AddDays(4).AddMinutes(-1), DateTime.Now.AddDays(4));
+                Assert.Null(lastUse);
 
-                Assert.False(locker.ConnectionEstablished);
-                Assert.False(locker.TryConnectWithServer());
-                Assert.True(locker.UnlockApplication());
-                Assert.True(locker.TestOffLine());
+                Assert.True(NewLocker().UnlockApplication());
+                Assert.Equal(expiration, TimeFile.Deserialize().Item1);
+
+                TimeFile.Serialize(DateTime.Now.AddMinutes(-1), null);
+                Assert.False(NewLocker().UnlockApplication());
             }
-            var (expiration, lastUse) = TimeFile.Deserialize();
-            Assert.InRange(expiration.Value, DateTime.Now.AddDays(4).AddMinutes(-1), DateTime.Now.AddDays(4));
-            Assert.Null(lastUse);
         }
 
         [Fact]
