@@ -153,6 +153,7 @@ namespace Tests.KtimaDGMTests
             {
                 form.Show();
                 Find<CheckBox>(form, "checkCreateHatch").Checked = true;
+                Find<CheckBox>(form, "chkCropOut").Checked = true;
                 Find<ComboBox>(form, "cmbDefaultLayer").SelectedItem = "PARCELS";
                 Find<TextBox>(form, "txtDefaultElevation").Text = "42";
                 Find<Button>(form, "btnOK").PerformClick();
@@ -160,8 +161,14 @@ namespace Tests.KtimaDGMTests
             using (var form = new FrmShapefileSettings(Parameters(ShapefileUtil.ShapeGeometryTypeEnum.Polygon), PromptStatus.OK))
             {
                 Assert.True(form.CreateHatch);
+                Assert.True(form.CropOut);
                 Assert.Equal("PARCELS", Find<ComboBox>(form, "cmbDefaultLayer").SelectedItem);
                 Assert.Equal("42", Find<TextBox>(form, "txtDefaultElevation").Text);
+            }
+            // With no boundary picked the restored crop box is disabled, so nothing is cropped.
+            using (var form = new FrmShapefileSettings(Parameters(ShapefileUtil.ShapeGeometryTypeEnum.Polygon), PromptStatus.None))
+            {
+                Assert.False(form.CropOut);
             }
 
             Settings.Default.frmShapeFIleSettings = "";

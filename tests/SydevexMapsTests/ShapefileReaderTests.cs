@@ -51,6 +51,22 @@ namespace Tests.SydevexMapsTests
         }
 
         [Fact]
+        public void GetDataSetWithAPolygonReturnsOnlyTheFeaturesThatIntersectIt()
+        {
+            var file = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName, "lines.shp");
+            Feature Line(string name, double x1, double y1, double x2, double y2) =>
+                new Feature(new LineString(new[] { new Coordinate(x1, y1), new Coordinate(x2, y2) }), new AttributesTable { { "NAME", name } });
+            // Inside, crossing the edge, beside a corner within the polygon's envelope, far off.
+            NetTopologySuite.IO.Esri.Shapefile.WriteAllFeatures(new[] { Line("in", 1, 1, 2, 2), Line("across", 5, 5, 15, 5), Line("corner", 9, 12, 12, 9), Line("off", 20, 20, 30, 30) }, file);
+            var polygon = (Polygon)new GeometryFactory().ToGeometry(new Envelope(0, 10, 0, 10));
+
+            var table = ShapefileReader.GetDataSet(ShapefileReader.GetShapeFile(file), polygon).Tables[0];
+
+            Assert.Equal(new object[] { "in", "across" }, new[] { table[0]["NAME"], table[1]["NAME"] });
+            Assert.Equal(2, table.Rows.Count);
+        }
+
+        [Fact]
         public void SuggestCodePageFindsTheFirstEncodingThatReadsValidText()
         {
             Assert.Equal("windows-1253", ShapefileReader.SuggestCodePage(WriteGreekShapefile()));

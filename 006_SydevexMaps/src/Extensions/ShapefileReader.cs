@@ -195,12 +195,7 @@ namespace Sydevex.Maps.Extensions
                 shp.DoTrueIntersectionQuery = true;
                 shp.Open();
                 // get the features
-                if (geomPolygon == null)
-                {
-                    // Features are fetched only when no polygon is given; with a polygon the data
-                    // set stays empty.
-                    shp.ExecuteIntersectionQuery(env, ds);
-                }
+                shp.ExecuteIntersectionQuery(env, ds);
 
                 shp.Close();
             }

@@ -30,11 +30,11 @@ namespace KtimaDGM.UI
 
         /// <summary>
         /// Callers read this after the dialog closes. It stays false when cropping was not enabled,
-        /// because the box starts unchecked.
+        /// whatever the box's restored state.
         /// </summary>
         public bool CropOut
         {
-            get { return chkCropOut.Checked; }
+            get { return chkCropOut.Enabled && chkCropOut.Checked; }
         }
         public bool CreateHatch
         {
