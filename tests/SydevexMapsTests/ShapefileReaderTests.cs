@@ -11,9 +11,11 @@ namespace Tests.SydevexMapsTests
 {
     public class ShapefileReaderTests
     {
+        private static string NewFile(string name) => Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName, name);
+
         private static string WriteGreekShapefile()
         {
-            var file = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName, "parcels.shp");
+            var file = NewFile("parcels.shp");
             var features = new[]
             {
                 new Feature(new Point(1, 1), new AttributesTable { { "NAME", "Αγροτεμάχιο Ένα" }, { "AREA", 12.5 } }),
@@ -53,10 +55,10 @@ namespace Tests.SydevexMapsTests
         [Fact]
         public void GetDataSetWithAPolygonReturnsOnlyTheFeaturesThatIntersectIt()
         {
-            var file = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName, "lines.shp");
+            var file = NewFile("lines.shp");
             Feature Line(string name, double x1, double y1, double x2, double y2) =>
                 new Feature(new LineString(new[] { new Coordinate(x1, y1), new Coordinate(x2, y2) }), new AttributesTable { { "NAME", name } });
-            // Inside, crossing the edge, beside a corner within the polygon's envelope, far off.
+            // Inside, crossing the edge, beside a corner (its box overlaps the polygon's), far off.
             NetTopologySuite.IO.Esri.Shapefile.WriteAllFeatures(new[] { Line("in", 1, 1, 2, 2), Line("across", 5, 5, 15, 5), Line("corner", 9, 12, 12, 9), Line("off", 20, 20, 30, 30) }, file);
             var polygon = (Polygon)new GeometryFactory().ToGeometry(new Envelope(0, 10, 0, 10));
 
