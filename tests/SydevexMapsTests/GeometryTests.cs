@@ -79,6 +79,7 @@ namespace Tests.SydevexMapsTests
             {
                 Assert.Equal(new Envelope(1000, 1050, 2000, 2030), dataset.Envelope());
                 Assert.Equal(2, dataset.GetDoubleValue(1, new Coordinate(1015, 2025)));
+                Assert.Equal(1, dataset.GetDoubleValue(1, new Coordinate(1000, 2025)));
                 Assert.Null(dataset.GetDoubleValue(1, new Coordinate(900, 2025)));
 
                 var line = new LineString(new[] { new Coordinate(1005, 2015), new Coordinate(1045, 2015) });

@@ -22,7 +22,7 @@ namespace Tests.SydevexMapsTests
                 ""fields"":[{""name"":""KAEK"",""type"":""esriFieldTypeString""},{""name"":""AREA"",""type"":""esriFieldTypeDouble""},{""name"":""FLOORS"",""type"":""esriFieldTypeInteger""}],
                 ""features"":[
                   {""attributes"":{""KAEK"":""050011234001"",""AREA"":100.5,""FLOORS"":2},""geometry"":{""rings"":[[[0,0],[0,10],[10,10],[10,0],[0,0]]]}},
-                  {""attributes"":{""KAEK"":""050011234002"",""AREA"":null,""FLOORS"":1},""geometry"":{""rings"":[[[""20"",""0""],[20,10],[30,10],[30,0]],[[22,2],[22,4],[24,4],[24,2],[22,2]]]}}]}");
+                  {""attributes"":{""KAEK"":""050011234002"",""AREA"":null,""FLOORS"":1},""geometry"":{""rings"":[[[""20"",""0""],[20,10],[30,10],[30,0]],[[22,2],[24,2],[24,4],[22,4],[22,2]],[[40,0],[40,10],[50,10],[50,0],[40,0]]]}}]}");
 
             var table = new KtimaJson().KtimaJsonToFDT(file);
 
@@ -39,6 +39,10 @@ namespace Tests.SydevexMapsTests
             Assert.Equal(2, multi.NumGeometries);
             Assert.Equal(new Coordinate(20, 0), multi.GetGeometryN(0).Coordinates[0]);
             Assert.True(((Polygon)multi.GetGeometryN(0)).Shell.IsClosed);
+            // The second ring lies inside the first, so it is the first polygon's hole.
+            Assert.Equal(1, ((Polygon)multi.GetGeometryN(0)).NumInteriorRings);
+            Assert.Equal(196, multi.Area);
+            Assert.True(multi.IsValid);
         }
 
         [Fact]

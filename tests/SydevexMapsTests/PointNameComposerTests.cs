@@ -49,5 +49,19 @@ namespace Tests.SydevexMapsTests
                 PointNameType.PointNameTypeGroups = new List<List<PointNameType>>();
             }
         }
+
+        [Fact]
+        public void TheFirstCornerLabelLiesOnTheBisectorOfItsCorner()
+        {
+            var type = new PointNameType { Type = PointNameTypeEnum.Number, TextHeight = 1 };
+            var square = new Polygon(new LinearRing(new[] { new Coordinate(0, 0), new Coordinate(10, 0), new Coordinate(10, 10), new Coordinate(0, 10), new Coordinate(0, 0) }));
+
+            var first = new PointNameComposer(new List<(Polygon, PointNameType)> { (square, type) }).GetPolygonsWithLabels()[square].Shell.GetCoordinateN(0);
+
+            // The ring runs counterclockwise, so the corner at (0, 0) opens to the south-west.
+            Assert.Equal(false, first.Collides);
+            Assert.Equal(first.LabelCenter.X, first.LabelCenter.Y, 9);
+            Assert.True(first.LabelCenter.X < 0);
+        }
     }
 }

@@ -48,6 +48,8 @@ namespace Tests.SydevexMapsTests
 
             File.WriteAllText(Path.ChangeExtension(file, ".cpg"), "1253");
             Assert.Equal("windows-1253", ShapefileReader.GetShapeFile(file).Encoding.WebName);
+            File.WriteAllText(Path.ChangeExtension(file, ".cpg"), " WINDOWS-1253\r\n");
+            Assert.Equal("windows-1253", ShapefileReader.GetShapeFile(file).Encoding.WebName);
 
             Assert.Equal("codepage not recognized", Assert.Throws<Exception>(() => ShapefileReader.GetShapeFile(file, "no-such-codepage")).Message);
         }

@@ -89,11 +89,11 @@ namespace Sydevex.Maps.Extensions
 
             if (imgenvelope.Intersects(coordinate))
             {
-                // dy is negative, so a point 25 m below the top with dy = -10 gives row 2.
-                int yspan = (int)Math.Floor((coordinate.Y - imgenvelope.MaxY) / dy);
-                // Ceiling minus one gives the column; with dx = 10, x offset 25 gives column 2,
-                // but a point exactly on the left edge gives -1.
-                int xspan = (int)Math.Ceiling((coordinate.X - imgenvelope.MinX) / dx - 1);
+                // dy is negative, so a point 25 m below the top with dy = -10 gives row 2; a point
+                // on the bottom or right edge takes the last row or column.
+                int yspan = Math.Min((int)Math.Floor((coordinate.Y - imgenvelope.MaxY) / dy), image.RasterYSize - 1);
+                // With dx = 10, x offset 25 gives column 2 and a point on the left edge column 0.
+                int xspan = Math.Min((int)Math.Floor((coordinate.X - imgenvelope.MinX) / dx), image.RasterXSize - 1);
 
                 double[] values = new double[1];
                 // Reads one cell as double; bandindex is 1-based.

@@ -107,21 +107,21 @@ namespace Sydevex.Maps.Extensions
             {
                 using(StreamReader st = new StreamReader(filetocheck))
                 {
-                    // Only the first line is read, and it is compared as is, so surrounding spaces
-                    // or a different letter case make the match fail.
-                    string codepage = st.ReadLine();
+                    // Only the first line is read; surrounding spaces are trimmed and the letter
+                    // case is ignored, so " UTF-8" matches utf-8.
+                    string codepage = st.ReadLine()?.Trim();
                     st.Close();
 
                     // possibly reasons of not found the codepage is that the name in .cpg is different than what is given for encoding
                     // let's also check the following for windows case: windows-codepage-number
 
                     // fetch codepage by name
-                    if (GetEncodings().Contains(codepage))
+                    if (GetEncodings().Contains(codepage, StringComparer.OrdinalIgnoreCase))
                     {
                         return codepage;
                     }
                     // fetch codepage by number
-                    else if (GetEncodings().Contains("windows-" + codepage))
+                    else if (GetEncodings().Contains("windows-" + codepage, StringComparer.OrdinalIgnoreCase))
                     {
                         // Lets a bare number such as "1253" resolve to "windows-1253".
                         return "windows-" + codepage;

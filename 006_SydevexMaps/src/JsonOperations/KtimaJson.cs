@@ -98,17 +98,20 @@ namespace Sydevex.Maps.JsonOperations
                         {
                             double x = ConvertToDouble(point[0]);
                             double y = ConvertToDouble(point[1]);
-                            // Each Esri ring becomes its own polygon, so holes are not nested in
-                            // their outer ring; every ring of a feature is a separate member of
-                            // the result.
                             coords.Add(new Coordinate(x, y));
                         }
 
                         // CloseRing appends the first coordinate when the ring is not already
                         // closed, since LinearRing requires the last point to equal the first.
                         coords.CloseRing();
-                        Polygon poly = new Polygon(new LinearRing(coords.ToCoordinateArray()));
-                        geoRings.Add(poly);
+                        // A ring lying inside an earlier outer ring is a hole of that polygon;
+                        // any other ring starts a polygon of its own.
+                        LinearRing ring = new LinearRing(coords.ToCoordinateArray());
+                        int outer = geoRings.FindIndex(p => p.Contains(ring));
+                        if (outer >= 0)
+                            geoRings[outer] = new Polygon((LinearRing)geoRings[outer].Shell, geoRings[outer].Holes.Append(ring).ToArray());
+                        else
+                            geoRings.Add(new Polygon(ring));
                     }
 
                     IGeometry polyGeom;

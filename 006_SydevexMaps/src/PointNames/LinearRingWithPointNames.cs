@@ -73,7 +73,7 @@ namespace Sydevex.Maps.PointNames
 						// against the real rectangle.
 						flag = rTree.Query(coordinateWithLabel.EnvelopeInternal).Any((IGeometry g) => g.Intersects(coordinateWithLabel.Envelope));
 						flag = flag || list3.Any((IGeometry x) => x.Intersects(coordinateWithLabel.Envelope));
-						if (flag)
+						if (flag && num2 < angles.Length)
 						{
 							double value = Math.Cos(bisectrix + angles[num2]);
 							double value2 = Math.Sin(bisectrix + angles[num2]);
@@ -85,7 +85,7 @@ namespace Sydevex.Maps.PointNames
 						}
 						num2++;
 					}
-					while (flag && num2 < 15);
+					while (flag && num2 <= angles.Length);
 					num++;
 				}
 				while (flag && num <= distancescale);
@@ -191,14 +191,15 @@ namespace Sydevex.Maps.PointNames
 		}
 
 		/// <summary>
-		/// Previous, current and next corner, wrapping at both ends of the array.
+		/// Previous, current and next corner, wrapping at both ends of the ring past the closing
+		/// point, which repeats the first.
 		/// </summary>
 		private List<Coordinate> GetSequence(int i)
 		{
 			List<Coordinate> list = new List<Coordinate>();
 			if (i == 0)
 			{
-				list.Add(this.Coordinates[this.Coordinates.Length - 1]);
+				list.Add(this.Coordinates[this.Coordinates.Length - 2]);
 			}
 			else
 			{
@@ -207,7 +208,7 @@ namespace Sydevex.Maps.PointNames
 			list.Add(this.Coordinates[i]);
 			if (i == this.Coordinates.Length - 1)
 			{
-				list.Add(this.Coordinates[0]);
+				list.Add(this.Coordinates[1]);
 			}
 			else
 			{
