@@ -160,7 +160,7 @@ namespace MelvaLia
             {
                 // CreateSubKey opens the key for writing and creates it if it is missing, so the
                 // lookup itself can add an empty key.
-                var key = _regCurrentUser.CreateSubKey(subKey);
+                using var key = _regCurrentUser.CreateSubKey(subKey);
                 if (key.GetValue("HELPPREFIX") != null)
                 {
                     // Appending "..\" moves up one level, e.g. "C:\X\Help" gives "C:\X\Help\..\",
@@ -177,15 +177,14 @@ namespace MelvaLia
 
         private static IEnumerable<string> GetActCADReleaseKeys()
         {
-            // OpenSubKey returns null when the ActCAD root is missing, so GetSubKeyNames then
-            // throws.
-            var subKeys = _regCurrentUser.OpenSubKey(_actRegistryRoot).GetSubKeyNames();
+            // No release keys when the ActCAD root is missing.
+            var subKeys = _regCurrentUser.OpenSubKey(_actRegistryRoot)?.GetSubKeyNames() ?? new string[0];
             return subKeys.Where(key => Regex.Match(key, @"^^R\d\d{1}$").Success);
         }
 
         private static IEnumerable<string> GetActCADReleaseKeys(string actCADVersion)
         {
-            var subKeys = _regCurrentUser.OpenSubKey(_actRegistryRoot).GetSubKeyNames();
+            var subKeys = _regCurrentUser.OpenSubKey(_actRegistryRoot)?.GetSubKeyNames() ?? new string[0];
             // Exact, case-sensitive match against a full release name such as "ActCAD 2024
             // Professional x64".
             return subKeys.Where(x => x.Equals(actCADVersion));

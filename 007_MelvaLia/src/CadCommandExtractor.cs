@@ -18,7 +18,8 @@ namespace MelvaLia
 
             // Matches on the attribute's full name, so the command DLL never has to be loaded into
             // this process.
-            var classes = ModuleDefMD.Load(installationDllPath, ModuleDef.CreateModuleContext()).GetTypes().Where(cls => ClassIsCommandContainer(cls));
+            using var module = ModuleDefMD.Load(installationDllPath, ModuleDef.CreateModuleContext());
+            var classes = module.GetTypes().Where(cls => ClassIsCommandContainer(cls));
             var methods = classes.SelectMany(cls => cls.Methods).Where(m => MethodIsCadCommand(m)).Select(m => m).ToList();
 
             var commands = new List<string>();

@@ -15,6 +15,7 @@ namespace MelvaLia
 
         public Installer(string installationFolder, IProductAssembly pAssembly)
         {
+            InstallationFolder = installationFolder;
             ProductName = pAssembly.Name;
             Dlls = pAssembly.Information.Select(info => new DllInformation(installationFolder, info, ProductName)).ToList();
         }
@@ -161,8 +162,7 @@ namespace MelvaLia
                             }
                         }
 
-                        // Directory.Delete without recursion fails if the folder still has
-                        // subfolders, since only its top-level files are deleted.
+                        // The folder is removed with its subfolders.
                         if (line != "" && !line.EndsWith(".cuix") && !line.EndsWith(".cui") && Directory.Exists(line))
                         {
                             var files = Directory.GetFiles(line);
@@ -171,7 +171,7 @@ namespace MelvaLia
                                 File.Delete(file);
                             }
 
-                            Directory.Delete(line);
+                            Directory.Delete(line, true);
                         }
                     }
 

@@ -130,7 +130,7 @@ namespace MelvaLia
             // null check.
             if (subKey != null)
             {
-                var key = _regCurrentUser.CreateSubKey(subKey);
+                using var key = _regCurrentUser.CreateSubKey(subKey);
                 if (key.GetValue("HELPPREFIX") != null)
                 {
                     return Path.Combine(key.GetValue("HELPPREFIX").ToString(), @"..\");
@@ -145,7 +145,8 @@ namespace MelvaLia
 
         private static IEnumerable<string> GetProgeCADReleaseKeys()
         {
-            var subKeys = _regCurrentUser.OpenSubKey(_progecadRegistryRoot).GetSubKeyNames();
+            // No release keys when progeCAD is not installed.
+            var subKeys = _regCurrentUser.OpenSubKey(_progecadRegistryRoot)?.GetSubKeyNames() ?? new string[0];
             // Keeps release keys made of R followed by two digits, e.g. "R24".
             return subKeys.Where(key => Regex.Match(key, @"^^R\d\d{1}$").Success);
         }

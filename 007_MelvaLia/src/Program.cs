@@ -51,11 +51,11 @@ namespace MelvaLia
 
         private static void AppUninstall()
         {
-            // Only the first product is uninstalled; FirstOrDefault returns null when the JSON
-            // lists none, and the next line then throws.
-            var deleteInstaller = GetCadInstallers(new InstallerDataProvider(Directory.GetParent(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)).FullName)).FirstOrDefault();
-
-            deleteInstaller.Uninstall(deleteInstaller.ProductName);
+            // Every product the JSON lists is uninstalled.
+            foreach (var deleteInstaller in GetCadInstallers(new InstallerDataProvider(Directory.GetParent(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)).FullName)))
+            {
+                deleteInstaller.Uninstall(deleteInstaller.ProductName);
+            }
         }
 
         private static IEnumerable<Installer> GetCadInstallers(IInstallerDataProvider provider)

@@ -83,9 +83,8 @@ namespace MelvaLia
                 {
                     using (var regApp = Registry.CurrentUser.OpenSubKey(app, true))
                     {
-                        // Throws if the product subkey is absent, which the outer catch turns into
-                        // false and which stops the remaining releases.
-                        regApp?.DeleteSubKeyTree(_dllInfo.ProductName);
+                        // A release without the product subkey is skipped.
+                        regApp?.DeleteSubKeyTree(_dllInfo.ProductName, false);
                     }
                 }
 
@@ -99,7 +98,7 @@ namespace MelvaLia
 
         private static IEnumerable<string> GetAcadReleaseKeys()
         {
-            var rootKey = _regCurrentUser.OpenSubKey(_acadRegistryRoot);
+            using var rootKey = _regCurrentUser.OpenSubKey(_acadRegistryRoot);
             var subKeys = rootKey.GetSubKeyNames();
             // Only subkeys shaped like "R" plus two digits, a dot and one digit count as releases,
             // e.g. "R24.1"; anything else under the root is ignored. A missing root key makes
@@ -149,7 +148,7 @@ namespace MelvaLia
 
         private IEnumerable<string> GetZwcadReleaseKeys(string zwcadRegistryRoot)
         {
-            var rootKey = _regCurrentUser.OpenSubKey(zwcadRegistryRoot);
+            using var rootKey = _regCurrentUser.OpenSubKey(zwcadRegistryRoot);
             var subKeys = rootKey.GetSubKeyNames();
             return subKeys.Where(key =>
             {
@@ -176,7 +175,7 @@ namespace MelvaLia
         }
         private static IEnumerable<string> GetGstarcadReleaseKeys()
         {
-            var rootKey = _regCurrentUser.OpenSubKey(_gstarcadRegistryRoot);
+            using var rootKey = _regCurrentUser.OpenSubKey(_gstarcadRegistryRoot);
             var subKeys = rootKey.GetSubKeyNames();
             // Matches "R" followed by two or more digits, e.g. "R23"; only the "en-WW" language
             // key is used further down.
@@ -200,7 +199,7 @@ namespace MelvaLia
 
         private static IEnumerable<string> GetProgeCADReleaseKeys()
         {
-            var rootKey = _regCurrentUser.OpenSubKey(_progecadRegistryRoot);
+            using var rootKey = _regCurrentUser.OpenSubKey(_progecadRegistryRoot);
             var subKeys = rootKey.GetSubKeyNames();
             return subKeys.Where(key => Regex.Match(key, @"^^R\d\d{1}$").Success);
         }
@@ -337,7 +336,7 @@ namespace MelvaLia
         {
             // Values are written in the product key itself: the loader path, the load flags and
             // MANAGED=1.
-            var productPath = _regCurrentUser.CreateSubKey(pluginPath);
+            using var productPath = _regCurrentUser.CreateSubKey(pluginPath);
             productPath.SetValue(_dllInfo.ProductName, _dllInfo.ProductName);
             productPath.SetValue("LOADCTRLS", _dllInfo.LOADCTRLS, RegistryValueKind.DWord);
             productPath.SetValue("MANAGED", 1, RegistryValueKind.DWord);
@@ -345,13 +344,13 @@ namespace MelvaLia
             productPath.SetValue("LOADER", _dllInfo.DllInstallationPath);
 
             var commandKeySubPath = Path.Combine(pluginPath, "Commands");
-            var commandKey = _regCurrentUser.CreateSubKey(commandKeySubPath);
+            using var commandKey = _regCurrentUser.CreateSubKey(commandKeySubPath);
 
             // Each command is written as a value whose name and data are both the command name.
             Commands.ForEach(cm => commandKey.SetValue(cm, cm));
 
             var groupKeySubPath = Path.Combine(pluginPath, "Groups");
-            var groupKey = _regCurrentUser.CreateSubKey(groupKeySubPath);
+            using var groupKey = _regCurrentUser.CreateSubKey(groupKeySubPath);
             // A single fixed group entry is always written, whatever the command list holds.
             groupKey.SetValue("BT_CMDS", "BT_CMDS");
         }

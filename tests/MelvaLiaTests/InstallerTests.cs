@@ -51,6 +51,8 @@ namespace Tests.MelvaLiaTests
                 installer.Uninstall(product);
 
                 Assert.Null(Registry.CurrentUser.OpenSubKey(release + @"\en-US\Applications\" + product));
+                // A release whose Applications key lacks the product is skipped, not an error.
+                Assert.True(new RegistryEditor(installer.Dlls[0]).DeleteRegistry());
                 Assert.False(File.Exists(cuix));
                 Assert.False(Directory.Exists(menuFolder));
                 Assert.False(File.Exists(list));
@@ -59,6 +61,59 @@ namespace Tests.MelvaLiaTests
             {
                 Registry.CurrentUser.DeleteSubKeyTree(release, false);
             }
+        }
+
+        [Fact]
+        public void UninstallRemovesEveryProductTheJsonLists()
+        {
+            var release = @"Software\ZWSOFT\ZWCAD\2023";
+            var folder = NewFolder();
+            var exeFolder = Directory.CreateDirectory(Path.Combine(folder, "MelvaLia")).FullName;
+            foreach (var file in new[] { "MelvaLia.exe", "Newtonsoft.Json.dll", "dnlib.dll", "TaldaLor.dll" })
+            {
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(exeFolder, file));
+            }
+            File.WriteAllText(Path.Combine(folder, "installation_app_data.json"), @"{""ProductAssemblies"":[
+                {""Name"":""MelvaLiaFirst"",""Information"":[{""Version"":""2023"",""CadApp"":""Zwcad"",""Path"":""MelvaLia/First.dll""}]},
+                {""Name"":""MelvaLiaSecond"",""Information"":[{""Version"":""2023"",""CadApp"":""Zwcad"",""Path"":""MelvaLia/Second.dll""}]}]}");
+            Registry.CurrentUser.CreateSubKey(release + @"\en-US\Applications\MelvaLiaFirst").Close();
+            Registry.CurrentUser.CreateSubKey(release + @"\en-US\Applications\MelvaLiaSecond").Close();
+            try
+            {
+                using (var uninstall = System.Diagnostics.Process.Start("mono", $"\"{Path.Combine(exeFolder, "MelvaLia.exe")}\" U"))
+                {
+                    uninstall.WaitForExit();
+                    Assert.Equal(0, uninstall.ExitCode);
+                }
+
+                using (var applications = Registry.CurrentUser.OpenSubKey(release + @"\en-US\Applications"))
+                {
+                    Assert.Empty(applications.GetSubKeyNames());
+                }
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(release, false);
+            }
+        }
+
+        [Fact]
+        public void ProgecadAndActcadEntriesAreSkippedWhereTheCadIsNotInstalled()
+        {
+            var folder = NewFolder();
+            Directory.CreateDirectory(Path.Combine(folder, "ProgeCAD2024"));
+            Directory.CreateDirectory(Path.Combine(folder, "ActCAD2024"));
+            var installer = new Installer(folder, new ProductAssembly
+            {
+                Name = "Product",
+                Information = new[] { new Information { Version = "2024", CadApp = "Progecad2024", Path = "Product.dll" }, new Information { Version = "2024", CadApp = "ActCAD2024Pro", Path = "Product.dll" } }
+            });
+            Assert.Null(Registry.CurrentUser.OpenSubKey(@"Software\PSOFT\progeCAD x64"));
+            Assert.Null(Registry.CurrentUser.OpenSubKey(@"SOFTWARE\ActCAD"));
+
+            installer.Install(folder);
+
+            Assert.Empty(Directory.GetFiles(folder, "*", SearchOption.AllDirectories));
         }
 
         [Fact]
