@@ -45,8 +45,6 @@ namespace KtimaDGM
 
                 foreach (var item in MarkEntities)
                 {
-                    Circle circle = new Circle();
-
                     // Points get a circle sized to the label sitting on them; any other entity is
                     // itself moved onto the mark layer and appended.
                     if (item.Drawable.GetRXClass().Name == "AcDbPoint")
@@ -70,6 +68,7 @@ namespace KtimaDGM
                                 var text = dbTexts.Where(x => new Coordinate(x.Position.X, x.Position.Y).Equals2D(new Coordinate(((DBPoint)item).Position.X, ((DBPoint)item).Position.Y), 0.001)).ToList()
                                     .FirstOrDefault();
 
+                                Circle circle = new Circle();
                                 circle.SetDatabaseDefaults();
                                 circle.Center = ((DBPoint)item).Position;
                                 // Radius equals the label's width, e.g. extents from 100.0 to

@@ -196,7 +196,9 @@ namespace KtimaDGM
 
                     }
 
-                    if (layers.Contains("TOPO_PROP"))
+                    // The TOPO_PROP selection is empty when only the group's other layers hold
+                    // entities.
+                    if (layers.Contains("TOPO_PROP") && resTopo.Status == PromptStatus.OK)
                     {
 
                         List<Polyline> topoProp = new List<Polyline>();
@@ -279,7 +281,7 @@ namespace KtimaDGM
                                 TxtGeometries.Add(geometry);
                             }
                         }
-                        else if (item.ObjectClass.Name.Contains("Polyline") && AcceptPolyline == PolylineAcceptEnum.AcceptOnlyClosedPolyline && ((Polyline)item.GetObject(OpenMode.ForRead)).NumberOfVertices > 2)
+                        else if (item.ObjectClass.Name.Contains("Polyline") && AcceptPolyline == PolylineAcceptEnum.AcceptOnlyClosedPolyline && (item.GetObject(OpenMode.ForRead) as Polyline)?.NumberOfVertices > 2)
                         {
                             var ent = (Entity)item.GetObject(OpenMode.ForRead);
 
@@ -331,19 +333,17 @@ namespace KtimaDGM
                     // any layer string that contains it is skipped.
                     if (!layer.Equals("DGM_PROP_FINAL,PST_KAEK") && !layer.Equals("AREA_A,AREA_A-labels") && !layer.Equals("AREA_D,AREA_D-labels") && !layer.Contains("BOUND_IMPL,BOUND_UNIMPL"))
                     {
-                        foreach (var geom1 in geometryList.Where(x => x.OgcGeometryType == OgcGeometryType.Polygon || x.OgcGeometryType == OgcGeometryType.MultiPolygon))
+                        // Texts, whose points carry their ObjectId, are compared with each other.
+                        foreach (var geom1 in geometryList.Where(x => x.OgcGeometryType == OgcGeometryType.Polygon || x.OgcGeometryType == OgcGeometryType.MultiPolygon || x.UserData is ObjectId))
                         {
                             foreach (var geom2 in geometryList)
                             {
-                                if (geom2 == geom1) continue;
-                                if (geom2.OgcGeometryType == OgcGeometryType.LineString)
+                                if (ReferenceEquals(geom2, geom1)) continue;
+                                if (geom2.OgcGeometryType == OgcGeometryType.LineString && geom1.OgcGeometryType != OgcGeometryType.Point)
                                 {
                                     var intersection = geom1.Intersection(geom2);
-                                    // An intersection counts only if something is left after
-                                    // shrinking it by a tenth of the tolerance. For example, with
-                                    // a tolerance of 0.01, slivers thinner than about 0.001 are
-                                    // ignored.
-                                    if (!intersection.Buffer(-(entityTol / 10)).IsEmpty)
+                                    // The points or line parts that a line shares with a polygon.
+                                    if (!intersection.IsEmpty)
                                     {
                                         if ((intersection.OgcGeometryType == OgcGeometryType.Point || intersection.OgcGeometryType == OgcGeometryType.MultiPoint))
                                         {
@@ -445,10 +445,10 @@ namespace KtimaDGM
                                     }
                                 }
 
-                                else if (geom2.OgcGeometryType == OgcGeometryType.Point && geom1.OgcGeometryType == OgcGeometryType.Point)
+                                else if (geom2.UserData is ObjectId && geom1.UserData is ObjectId)
                                 {
                                     var intersection = geom1.Intersection(geom2);
-                                    if (intersection.Buffer(-(entityTol / 10)).IsEmpty)
+                                    if (intersection.IsEmpty)
                                     {
                                         continue;
                                     }
@@ -700,7 +700,7 @@ namespace KtimaDGM
                 }
                 catch (Exception ss)
                 {
-                    errors.Add(string.Format("{0}", (object[])g.Coordinates));
+                    errors.Add(string.Join(" ", (object[])g.Coordinates));
                 }
 
 

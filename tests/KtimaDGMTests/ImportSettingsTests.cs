@@ -138,6 +138,14 @@ namespace Tests.KtimaDGMTests
                 Assert.Equal("Έγκυρο", Find<Label>(form, "lblDasShpStatus").Text);
             }
 
+            // A code page given by number is tested, and the encoding that reads the file is chosen.
+            var numbered = WritePoints("Κορυφή Α", "windows-1253", "1253");
+            using (var form = new FrmShapefileSettings(Parameters(ShapefileUtil.ShapeGeometryTypeEnum.Point, "1253"), PromptStatus.OK, numbered))
+            {
+                Assert.Equal("windows-1253", form.cmbShpEncoding.SelectedItem);
+                Assert.Equal("Έγκυρο", Find<Label>(form, "lblDasShpStatus").Text);
+            }
+
             var unreadable = WritePoints("µ", "utf-8", "65001");
             using (var form = new FrmShapefileSettings(Parameters(ShapefileUtil.ShapeGeometryTypeEnum.Point, "65001"), PromptStatus.OK, unreadable))
             {

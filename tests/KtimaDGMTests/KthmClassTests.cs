@@ -54,6 +54,9 @@ namespace Tests.KtimaDGMTests
 
             Assert.False(KthmClass.FromString("L;AcceptPolyline;true;false;false;false").IsOk);
             Assert.IsType<DBPoint>(Assert.Single(EntitiesOn("MarksforL")));
+
+            // A group with TOPO_PROP whose entities all lie on its other layers.
+            Assert.True(KthmClass.FromString("TOPO_PROP,L;AcceptPolyline;true;false;false;true").IsOk);
         }
 
         [Fact]
@@ -76,6 +79,27 @@ namespace Tests.KtimaDGMTests
 
             Assert.True(kaek.IsOk);
             Assert.Equal(new[] { 96.0, 4.0 }, kaek.Geometries.Select(g => g.Area));
+        }
+
+        [Fact]
+        public void CheckTopoMarksLinesOverPolygonsAndFailsEqualTextsAtOnePlace()
+        {
+            New();
+            Add(Polyline(true, 0, 0, 10, 0, 10, 10, 0, 10), "PARCELS");
+            Add(new Line { StartPoint = new Point3d(5, 5, 0), EndPoint = new Point3d(15, 5, 0) }, "PARCELS");
+
+            Assert.False(KthmClass.FromString("PARCELS;AcceptOnlyClosedPolyline;false;true;false;false").IsOk);
+            var shared = Assert.Single(EntitiesOn("MarksforPARCELS"));
+            Assert.Equal(new Extents3d(new Point3d(5, 5, 0), new Point3d(10, 5, 0)), shared.GeometricExtents);
+
+            New();
+            Add(Text("Κ1", 2, 2), "PARCELS");
+            Add(Text("Κ2", 2, 2), "PARCELS");
+            Add(new DBPoint(new Point3d(2, 2, 0)), "PARCELS");
+            const string texts = "PARCELS;AcceptOnlyClosedPolyline;true;false;false;true";
+            Assert.True(KthmClass.FromString(texts).IsOk);
+            Add(Text("Κ1", 2, 2), "PARCELS");
+            Assert.False(KthmClass.FromString(texts).IsOk);
         }
 
         [Fact]

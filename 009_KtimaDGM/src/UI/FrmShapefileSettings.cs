@@ -140,7 +140,8 @@ namespace KtimaDGM.UI
         #region Εγκυρότητα Encoding
         /// <summary>
         /// The first item returned is the status text. Only on success is the found encoding stored
-        /// in paramsCpg, which makes that encoding the one the combo later reports as valid.
+        /// in paramsCpg, which makes that encoding the one the combo later reports as valid, and
+        /// returned as the second item; otherwise the encoding given is returned.
         /// </summary>
         private (string, string) TestForShpEncoding(string filePath, string shpEncoding = "") {
             (string errorMessage, string _encoding) = ("", shpEncoding);
@@ -152,7 +153,7 @@ namespace KtimaDGM.UI
                 lblDasShpStatus.Visible = true;
                 mess = "Έγκυρο";
                 paramsCpg = shpEncoding;
-                return (mess, _encoding);
+                return (mess, shpEncoding);
             }
             return (mess, _encoding);
         }
@@ -359,6 +360,7 @@ namespace KtimaDGM.UI
             if (disposing && (components != null)) {
                 components.Dispose();
             }
+            Properties.Settings.Default.SettingsSaving -= Default_SettingsSaving;
             base.Dispose(disposing);
         }
 
