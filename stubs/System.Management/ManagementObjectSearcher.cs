@@ -1,6 +1,7 @@
 // Stand-in for WMI's ManagementObjectSearcher (System.Management), which Mono does not implement.
 // It answers the two queries of MacAddressExtractor from this machine: Win32_NetworkAdapter from
-// /sys/class/net and Win32_Processor from /proc/cpuinfo.
+// /sys/class/net and Win32_Processor from /proc/cpuinfo (on x86 the CPUID signature and flags, on
+// Arm the MIDR_EL1 fields).
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -60,6 +61,8 @@ namespace System.Management
         /// <summary>
         /// The processor id as WMI gives it on x86: the CPUID feature flags (EDX) and signature
         /// (EAX) of leaf 1 in hex, here rebuilt from the family, model, stepping and flags lines.
+        /// On Arm, where those lines are missing, the id is the MIDR_EL1 register in hex, rebuilt
+        /// from the CPU implementer, variant, architecture, part and revision lines.
         /// </summary>
         private static IEnumerable<ManagementObject> Processors()
         {
@@ -84,8 +87,21 @@ namespace System.Management
                     }
                     processorId = edx.ToString("X8") + eax.ToString("X8");
                 }
+                else if (fields.TryGetValue("CPU implementer", out var implementer) && fields.TryGetValue("CPU variant", out var variant)
+                    && fields.TryGetValue("CPU architecture", out var architecture) && fields.TryGetValue("CPU part", out var part)
+                    && fields.TryGetValue("CPU revision", out var revision))
+                {
+                    uint midr = Number(implementer) << 24 | Number(variant) << 20 | Number(architecture) << 16 | Number(part) << 4 | Number(revision);
+                    processorId = midr.ToString("X8");
+                }
                 yield return new ManagementObject { ["processorID"] = processorId };
             }
+        }
+
+        /// <summary>A cpuinfo value as the number it shows: 0x means hex, else decimal.</summary>
+        private static uint Number(string value)
+        {
+            return value.StartsWith("0x", StringComparison.OrdinalIgnoreCase) ? Convert.ToUInt32(value.Substring(2), 16) : uint.Parse(value);
         }
 
         [DllImport("libc", EntryPoint = "realpath")]
