@@ -126,11 +126,10 @@ namespace Sydevex.Maps.Extensions
 
             string dir = Path.GetDirectoryName(imagefilename);
             string image = Path.GetFileNameWithoutExtension(imagefilename);
-            string dot = ".";
             WolrdFileExtensions fileext = WolrdFileExtension(imagefilename);
 
             // Side file name follows the image extension, e.g. map.tif gives map.tfw.
-            using (StreamWriter sr = new StreamWriter(Path.Combine(dir, image + dot + fileext)))
+            using (StreamWriter sr = new StreamWriter(Path.Combine(dir, image + "." + fileext)))
             {
                 for (int i = 0; i < affinetransform.Length; i++)
                 {

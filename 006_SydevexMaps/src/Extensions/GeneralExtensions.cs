@@ -184,31 +184,31 @@ namespace Sydevex.Maps.Extensions
 
             for (int i = 0; i <= geom.NumGeometries - 1; i++)
             {
-                IGeometry _geom = geom.GetGeometryN(i);
+                IGeometry part = geom.GetGeometryN(i);
 
                 // Only parts with more than one child are recursed; a collection with a single
                 // child is kept as that collection.
-                if (_geom.NumGeometries > 1)
+                if (part.NumGeometries > 1)
                 {
                     //if child geometries are nested
-                    geoms.AddRange(Explode(_geom, oftype));
+                    geoms.AddRange(Explode(part, oftype));
                 }
                 else
                 {
                     if (oftype.HasValue)
                     {
                         //select only geoms of type oftype
-                        if (oftype != _geom.OgcGeometryType)
+                        if (oftype != part.OgcGeometryType)
                         {
                             continue;
                         }
                     }
 
-                    if (!_geom.IsEmpty)
+                    if (!part.IsEmpty)
                     {
                         // Each part receives the parent's UserData, overwriting its own.
-                        _geom.UserData = geom.UserData;
-                        geoms.Add(_geom);
+                        part.UserData = geom.UserData;
+                        geoms.Add(part);
                     }
                 }
             }
@@ -224,7 +224,7 @@ namespace Sydevex.Maps.Extensions
         /// <returns></returns>
         public static List<T> Explode<T>(this IGeometry geom) where T : IGeometry
         {
-            return Explode(geom).OfType<T>().Cast<T>().ToList();
+            return Explode(geom).OfType<T>().ToList();
         }
 
         public static List<ILineString> GetLineStrings(this IGeometry geometry)

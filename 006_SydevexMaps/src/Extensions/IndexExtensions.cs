@@ -76,7 +76,7 @@ namespace Sydevex.Maps.Extensions
         public static List<IGeometry> ToList(this STRtree<IGeometry> tree)
         {
             Envelope env = new Envelope(double.MinValue, double.MaxValue, double.MinValue, double.MaxValue);
-            return tree.Query(env).Select(x => x).ToList();
+            return tree.Query(env).ToList();
         }
     }
 }

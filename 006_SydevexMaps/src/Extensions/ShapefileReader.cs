@@ -39,22 +39,22 @@ namespace Sydevex.Maps.Extensions
 
             // move these at first
             List<string> all = GetEncodings();
-            foreach (string a in listWithPriority)
+            foreach (string name in listWithPriority)
             {
                 // Remove first so a name that is already listed is not duplicated; a name the
                 // platform lacks is still inserted and tried.
-                all.Remove(a);
-                all.Insert(0, a);
+                all.Remove(name);
+                all.Insert(0, name);
             }
 
             // get the first that does not have invalid characters
-            foreach (string b in all)
+            foreach (string encoding in all)
             {
                 // Each candidate reopens the shapefile and reads every row, so the cost grows with
                 // encodings times rows.
-                if (!ContainsInvalidCharacters(file, b))
+                if (!ContainsInvalidCharacters(file, encoding))
                 {
-                    return b;
+                    return encoding;
                 }
             }
             // Null when every encoding yields at least one rejected character.
@@ -183,7 +183,7 @@ namespace Sydevex.Maps.Extensions
         {
             FeatureDataSet ds = new FeatureDataSet();
             // Unbounded envelope so the query returns every feature in the file.
-            Envelope env = new Envelope(new Envelope(double.MinValue, double.MaxValue, double.MinValue, double.MaxValue));
+            Envelope env = new Envelope(double.MinValue, double.MaxValue, double.MinValue, double.MaxValue);
             if (geomPolygon != null)
             {
                 env = geomPolygon.EnvelopeInternal;

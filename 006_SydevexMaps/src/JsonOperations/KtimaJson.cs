@@ -90,11 +90,11 @@ namespace Sydevex.Maps.JsonOperations
                 var geom = feature.geometry;
                 if (geom?.rings != null)
                 {
-                    List<Polygon> geoRings = new List<Polygon>();
-                    foreach (var rings in feature.geometry.rings)
+                    List<Polygon> polygons = new List<Polygon>();
+                    foreach (var jsonRing in feature.geometry.rings)
                     {
                         CoordinateList coords = new CoordinateList();
-                        foreach (var point in rings)
+                        foreach (var point in jsonRing)
                         {
                             double x = ConvertToDouble(point[0]);
                             double y = ConvertToDouble(point[1]);
@@ -107,28 +107,27 @@ namespace Sydevex.Maps.JsonOperations
                         // A ring lying inside an earlier outer ring is a hole of that polygon;
                         // any other ring starts a polygon of its own.
                         LinearRing ring = new LinearRing(coords.ToCoordinateArray());
-                        int outer = geoRings.FindIndex(p => p.Contains(ring));
+                        int outer = polygons.FindIndex(p => p.Contains(ring));
                         if (outer >= 0)
-                            geoRings[outer] = new Polygon((LinearRing)geoRings[outer].Shell, geoRings[outer].Holes.Append(ring).ToArray());
+                            polygons[outer] = new Polygon((LinearRing)polygons[outer].Shell, polygons[outer].Holes.Append(ring).ToArray());
                         else
-                            geoRings.Add(new Polygon(ring));
+                            polygons.Add(new Polygon(ring));
                     }
 
                     IGeometry polyGeom;
-                    if (geoRings.Count == 0)
+                    if (polygons.Count == 0)
                     {
                         // A feature whose rings array is empty still gets an empty polygon, so the
                         // row carries a geometry and an SRID.
                         polyGeom = new Polygon(new LinearRing(new Coordinate[] { }));
                     }
-                    else if (geoRings.Count == 1)
+                    else if (polygons.Count == 1)
                     {
-                        polyGeom = geoRings.First();
+                        polyGeom = polygons.First();
                     }
                     else
                     {
-                        IPolygon[] representativeArray = geoRings.ToArray();
-                        polyGeom = new MultiPolygon(representativeArray);
+                        polyGeom = new MultiPolygon(polygons.ToArray());
                     }
                     newRow.Geometry = polyGeom;
                     // Uses the file-level spatial reference for every feature, so a file with

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using GeoAPI.Geometries;
 using System.Drawing;
-using System.Drawing.Printing;
 using Sydevex.Maps.Extensions;
 
 namespace Sydevex.Maps.PointNames
@@ -24,7 +23,7 @@ namespace Sydevex.Maps.PointNames
 
 		private static Font Font = new Font("Arial", 10f, GraphicsUnit.Point);
 
-		private static Graphics g = Graphics.FromImage(new Bitmap(1, 1));
+		private static Graphics graphics = Graphics.FromImage(new Bitmap(1, 1));
 
 		internal int Index { get; private set; }
 
@@ -49,7 +48,7 @@ namespace Sydevex.Maps.PointNames
 		/// Text width is measured once at the font's own height, then scaled to the label height,
 		/// so a label twice as tall is twice as wide.
 		/// </summary>
-		public double Width => this.width * this.Height / (double)Font.Height;
+		public double Width => this.width * this.Height / Font.Height;
 
 		public double Height
 		{
@@ -88,7 +87,7 @@ namespace Sydevex.Maps.PointNames
 			this.Label = label;
 			this.Index = pointNameType.GetCurrentIndex();
 			// Measured once here; a later SetLabel does not change this width.
-			this.width = g.MeasureString(this.Label, Font).Width;
+			this.width = graphics.MeasureString(this.Label, Font).Width;
 			this.Calculate();
 		}
 

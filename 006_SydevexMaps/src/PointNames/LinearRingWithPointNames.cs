@@ -21,23 +21,23 @@ namespace Sydevex.Maps.PointNames
 
 		public void CalculateLabelCenters(double labelheight, int distancescale = 1, List<IGeometry> geoms = null)
 		{
-			List<IGeometry> list = geoms?.ToList();
-			if (list == null)
+			List<IGeometry> obstacles = geoms?.ToList();
+			if (obstacles == null)
 			{
-				list = new List<IGeometry> { this };
+				obstacles = new List<IGeometry> { this };
 			}
 			else
 			{
-				list.Add(this);
+				obstacles.Add(this);
 			}
 			// Label rectangles already placed on any ring count as obstacles too, so new labels
 			// avoid old ones.
-			List<IGeometry> list2 = list.SelectMany((IGeometry x) => x.Coordinates).Where((Coordinate x) => x.GetType() == typeof(CoordinateWithLabel)).Select((Coordinate x) => ((CoordinateWithLabel)x).Envelope)
+			List<IGeometry> labelEnvelopes = obstacles.SelectMany((IGeometry x) => x.Coordinates).Where((Coordinate x) => x.GetType() == typeof(CoordinateWithLabel)).Select((Coordinate x) => ((CoordinateWithLabel)x).Envelope)
 				.Where((IGeometry x) => x != null)
 				.ToList();
-			list.AddRange(list2);
-			STRtree<IGeometry> rTree = list.GetRTree();
-			List<IGeometry> list3 = new List<IGeometry>();
+			obstacles.AddRange(labelEnvelopes);
+			STRtree<IGeometry> rTree = obstacles.GetRTree();
+			List<IGeometry> placedLabels = new List<IGeometry>();
 			// Sixteen parts give fifteen offsets alternating around the bisector, about 22.5
 			// degrees apart, nearest first.
 			double[] angles = this.GetAngles(16);
@@ -51,109 +51,108 @@ namespace Sydevex.Maps.PointNames
 				}
 				coordinateWithLabel.Height = labelheight;
 				List<Coordinate> sequence = this.GetSequence(i);
-				bool flag;
-				int num = 1;
-				Coordinate coordinate;
+				bool collides;
+				int distanceStep = 1;
+				Coordinate defaultCenter;
 				// Each outer pass moves the label one label size further out, up to distancescale
 				// times.
 				do
 				{
-					double distancex = (double)num * this.Coordinates[i].Width;
-					double distancey = (double)num * this.Coordinates[i].Height;
-					coordinate = this.GetDefaultCenter(sequence, distancex, distancey);
-					coordinateWithLabel.LabelCenter = new Coordinate(coordinate);
+					double distancex = distanceStep * this.Coordinates[i].Width;
+					double distancey = distanceStep * this.Coordinates[i].Height;
+					defaultCenter = this.GetDefaultCenter(sequence, distancex, distancey);
+					coordinateWithLabel.LabelCenter = new Coordinate(defaultCenter);
 					coordinateWithLabel.Collides = false;
 					// GetBisectrix returns an Angle; Value is the raw angle used with the offsets
 					// below.
 					double bisectrix = GetBisectrix(sequence).Value;
-					int num2 = 0;
+					int angleIndex = 0;
 					do
 					{
 						// The tree is queried by bounding box first, then each hit is tested
 						// against the real rectangle.
-						flag = rTree.Query(coordinateWithLabel.EnvelopeInternal).Any((IGeometry g) => g.Intersects(coordinateWithLabel.Envelope));
-						flag = flag || list3.Any((IGeometry x) => x.Intersects(coordinateWithLabel.Envelope));
-						if (flag && num2 < angles.Length)
+						collides = rTree.Query(coordinateWithLabel.EnvelopeInternal).Any((IGeometry g) => g.Intersects(coordinateWithLabel.Envelope));
+						collides = collides || placedLabels.Any((IGeometry x) => x.Intersects(coordinateWithLabel.Envelope));
+						if (collides && angleIndex < angles.Length)
 						{
-							double value = Math.Cos(bisectrix + angles[num2]);
-							double value2 = Math.Sin(bisectrix + angles[num2]);
+							double cos = Math.Cos(bisectrix + angles[angleIndex]);
+							double sin = Math.Sin(bisectrix + angles[angleIndex]);
 							coordinateWithLabel.LabelCenter = new Coordinate
 							{
-								X = value2 * distancex + sequence[1].X,
-								Y = value * distancey + sequence[1].Y
+								X = sin * distancex + sequence[1].X,
+								Y = cos * distancey + sequence[1].Y
 							};
 						}
-						num2++;
+						angleIndex++;
 					}
-					while (flag && num2 <= angles.Length);
-					num++;
+					while (collides && angleIndex <= angles.Length);
+					distanceStep++;
 				}
-				while (flag && num <= distancescale);
+				while (collides && distanceStep <= distancescale);
 				// When every try collides, the label goes back to the default spot of the last
 				// distance and is marked as colliding.
-				if (flag)
+				if (collides)
 				{
-					coordinateWithLabel.LabelCenter = coordinate;
+					coordinateWithLabel.LabelCenter = defaultCenter;
 					coordinateWithLabel.Collides = true;
 				}
 				// Placed labels of this ring are checked directly because the tree was built
 				// before they existed.
-				list3.Add(coordinateWithLabel.Envelope);
+				placedLabels.Add(coordinateWithLabel.Envelope);
 			}
 		}
 
 		public string ComposeName(string separator = "-")
 		{
-			CoordinateWithLabel coordinateWithLabel = null;
-			List<CoordinateWithLabel> list = new List<CoordinateWithLabel>();
+			CoordinateWithLabel previous = null;
+			List<CoordinateWithLabel> named = new List<CoordinateWithLabel>();
 			CoordinateWithLabel[] coordinates = this.Coordinates;
-			foreach (CoordinateWithLabel coordinateWithLabel2 in coordinates)
+			foreach (CoordinateWithLabel current in coordinates)
 			{
 				// Consecutive corners with the same label appear once, so a closing point equal to
 				// the first is not repeated.
-				if (coordinateWithLabel == null || coordinateWithLabel.Label != coordinateWithLabel2.Label)
+				if (previous == null || previous.Label != current.Label)
 				{
-					list.Add(coordinateWithLabel2);
+					named.Add(current);
 				}
-				coordinateWithLabel = coordinateWithLabel2;
+				previous = current;
 			}
-			return string.Join(separator, list.Select((CoordinateWithLabel x) => x.Label));
+			return string.Join(separator, named.Select((CoordinateWithLabel x) => x.Label));
 		}
 
 		public string ComposeZippedName(string partsseparator = "-")
 		{
-			List<string> list = new List<string>();
-			List<CoordinateWithLabel> sorted = this.Coordinates.ToList();
-			if (sorted.Any())
+			List<string> parts = new List<string>();
+			List<CoordinateWithLabel> coordinates = this.Coordinates.ToList();
+			if (coordinates.Any())
 			{
-				list = new List<string>();
-				int num = 0;
-				CoordinateWithLabel coordinateWithLabel = sorted.First();
-				CoordinateWithLabel coordinateWithLabel2 = null;
-				int num2 = 1;
-				while (num < sorted.Count - 1)
+				int index = 0;
+				CoordinateWithLabel runFirst = coordinates.First();
+				CoordinateWithLabel runLast = null;
+				int runLength = 1;
+				while (index < coordinates.Count - 1)
 				{
-					CoordinateWithLabel coordinateWithLabel3 = sorted[num];
-					CoordinateWithLabel coordinateWithLabel4 = sorted[++num];
+					CoordinateWithLabel current = coordinates[index];
+					CoordinateWithLabel next = coordinates[++index];
 					// Neighbours of the same type whose indexes differ by one, either way, join
 					// one run, e.g. 3,4,5,6 becomes "3-...-6".
-					if (coordinateWithLabel3.PointNameType == coordinateWithLabel4.PointNameType && (coordinateWithLabel4.Index - coordinateWithLabel3.Index == 1 || coordinateWithLabel3.Index - coordinateWithLabel4.Index == 1))
+					if (current.PointNameType == next.PointNameType && (next.Index - current.Index == 1 || current.Index - next.Index == 1))
 					{
-						coordinateWithLabel2 = coordinateWithLabel4;
-						num2++;
+						runLast = next;
+						runLength++;
 						continue;
 					}
 					// Only the first and last labels of a finished run are written; the middle
 					// ones are dropped.
-					list.Add(this.FormPart(coordinateWithLabel?.Label, coordinateWithLabel2?.Label, partsseparator, num2));
-					coordinateWithLabel = coordinateWithLabel4;
-					coordinateWithLabel2 = null;
-					num2 = 1;
+					parts.Add(this.FormPart(runFirst?.Label, runLast?.Label, partsseparator, runLength));
+					runFirst = next;
+					runLast = null;
+					runLength = 1;
 				}
-				list.Add(this.FormPart(coordinateWithLabel?.Label, coordinateWithLabel2?.Label, partsseparator, num2));
-				return string.Join(partsseparator, list);
+				parts.Add(this.FormPart(runFirst?.Label, runLast?.Label, partsseparator, runLength));
+				return string.Join(partsseparator, parts);
 			}
-			return string.Join(partsseparator, list);
+			return string.Join(partsseparator, parts);
 		}
 
 		private double[] GetAngles(int parts)
@@ -162,23 +161,23 @@ namespace Sydevex.Maps.PointNames
 			{
 				throw new Exception("only even parts accepted");
 			}
-			double num = Math.PI * 2.0;
-			List<double> list = new List<double>();
+			double fullCircle = Math.PI * 2.0;
+			List<double> angles = new List<double>();
 			for (int i = 0; i < parts / 2; i++)
 			{
-				list.Add(-1.0 * (double)(i + 1) / (double)parts * num);
-				list.Add(1.0 * (double)(i + 1) / (double)parts * num);
+				angles.Add(-1.0 * (i + 1) / parts * fullCircle);
+				angles.Add(1.0 * (i + 1) / parts * fullCircle);
 			}
 			// The last offset is dropped because +pi and -pi point the same way.
-			return list.Take(parts - 1).ToArray();
+			return angles.Take(parts - 1).ToArray();
 		}
 
 		private Coordinate GetDefaultCenter(List<Coordinate> sequence, double distancex, double distancey)
 		{
 			Angle angle = GetBisectrix(sequence);
-			double num = Math.Max(distancex, distancey);
+			double distance = Math.Max(distancex, distancey);
 			// Sine drives X and cosine drives Y, so angles are measured from the Y axis.
-			return new Coordinate(sequence[1].X + Math.Sin(angle.RadValue) * num, sequence[1].Y + Math.Cos(angle.RadValue) * num);
+			return new Coordinate(sequence[1].X + Math.Sin(angle.RadValue) * distance, sequence[1].Y + Math.Cos(angle.RadValue) * distance);
 		}
 
 		private static Angle GetBisectrix(List<Coordinate> sequence)

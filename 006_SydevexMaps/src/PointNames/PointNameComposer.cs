@@ -37,7 +37,6 @@ namespace Sydevex.Maps.PointNames
 			{
 				this.kdTree.Insert(x, x);
 			});
-			this.polygons.Select(((IPolygon, PointNameType) x) => x.Item2).Distinct().ToDictionary((PointNameType x) => x, (PointNameType x) => x);
 			// All shells and holes are obstacles from the start, so early labels avoid rings not
 			// yet processed.
 			this.ExistingGeometries.AddRange(from x in this.polygons
@@ -47,14 +46,14 @@ namespace Sydevex.Maps.PointNames
 				select hole);
 			foreach (var poly in this.polygons)
 			{
-				LinearRingWithPointNames linearRingWithPointNames = this.ProcessRing(poly.Item1.Shell, poly.Item2);
+				LinearRingWithPointNames shell = this.ProcessRing(poly.Item1.Shell, poly.Item2);
 				LinearRingWithPointNames[] holes = (from x in poly.Item1.Holes
 					select this.ProcessRing(x, poly.Item2)).ToArray();
 				// A polygon listed twice keeps only its first result, though its rings are
 				// processed again.
 				if (!sortedDictionary.ContainsKey(poly.Item1))
 				{
-					sortedDictionary.Add(poly.Item1, new PolygonWithPointNames(linearRingWithPointNames, holes));
+					sortedDictionary.Add(poly.Item1, new PolygonWithPointNames(shell, holes));
 				}
 			}
 			return sortedDictionary;
@@ -73,22 +72,22 @@ namespace Sydevex.Maps.PointNames
 			return linearRingWithPointNames;
 		}
 
-		private CoordinateWithLabel GetCoordinate(Coordinate coo, PointNameType pointNameType)
+		private CoordinateWithLabel GetCoordinate(Coordinate coordinate, PointNameType pointNameType)
 		{
-			Envelope envelope = new Envelope(coo, coo);
+			Envelope envelope = new Envelope(coordinate, coordinate);
 			envelope.ExpandBy(tolerance);
-			ICollection<KdNode<CoordinateWithLabel>> collection = this.kdTree.Query(envelope);
-			if (collection == null || !collection.Any())
+			ICollection<KdNode<CoordinateWithLabel>> matches = this.kdTree.Query(envelope);
+			if (matches == null || !matches.Any())
 			{
-				CoordinateWithLabel coordinateWithLabel = new CoordinateWithLabel(coo, pointNameType);
+				CoordinateWithLabel coordinateWithLabel = new CoordinateWithLabel(coordinate, pointNameType);
 				// The counter advances only when a new corner is named, so shared corners do not
 				// use up numbers.
 				pointNameType.SetCurrentIndex(pointNameType.GetCurrentIndex() + 1);
-				this.kdTree.Insert(coo, coordinateWithLabel);
+				this.kdTree.Insert(coordinate, coordinateWithLabel);
 				return coordinateWithLabel;
 			}
 			// With several matches within tolerance the nearest existing corner is reused.
-			return collection.OrderBy((KdNode<CoordinateWithLabel> x) => x.Coordinate.Distance(coo)).First().Data;
+			return matches.OrderBy((KdNode<CoordinateWithLabel> x) => x.Coordinate.Distance(coordinate)).First().Data;
 		}
 	}
 }

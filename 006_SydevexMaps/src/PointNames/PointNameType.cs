@@ -86,34 +86,34 @@ namespace Sydevex.Maps.PointNames
 			PointNameType.indexes[this] = index;
 			// Every type grouped with this one gets the same counter, so grouped types continue
 			// one shared sequence.
-			foreach (List<PointNameType> item in (from x in PointNameType.PointNameTypeGroups
+			foreach (List<PointNameType> group in (from x in PointNameType.PointNameTypeGroups
 				where x.Contains(this)
 				select x).ToList())
 			{
-				foreach (PointNameType item2 in item)
+				foreach (PointNameType member in group)
 				{
-					PointNameType.indexes[item2] = index;
+					PointNameType.indexes[member] = index;
 				}
 			}
 		}
 
 		public string ComposeName()
 		{
-			int num = this.GetCurrentIndex();
+			int index = this.GetCurrentIndex();
 			// SkipIndex shifts where naming starts; numbers count from 1, letters from the first
 			// letter.
-			num += this.SkipIndex;
+			index += this.SkipIndex;
 			string text;
 			if (this.Type == PointNameTypeEnum.Number)
 			{
-				text = (num + 1).ToString();
+				text = (index + 1).ToString();
 			}
 			else if (this.Type == PointNameTypeEnum.Greek)
 			{
-				int num2 = num % PointNameType.Upper.Length;
+				int letter = index % PointNameType.Upper.Length;
 				// After the last letter a cycle number is added, so index 24 gives the first
 				// letter followed by 1.
-				text = ((num / PointNameType.Upper.Length == 0) ? PointNameType.Upper[num2] : (PointNameType.Upper[num2] + Convert.ToString(num / PointNameType.Upper.Length)));
+				text = ((index / PointNameType.Upper.Length == 0) ? PointNameType.Upper[letter] : (PointNameType.Upper[letter] + Convert.ToString(index / PointNameType.Upper.Length)));
 			}
 			else
 			{
@@ -121,8 +121,8 @@ namespace Sydevex.Maps.PointNames
 				{
 					throw new NotImplementedException();
 				}
-				int num3 = num % PointNameType.Lower.Length;
-				text = ((num / PointNameType.Lower.Length == 0) ? PointNameType.Lower[num3] : (PointNameType.Lower[num3] + Convert.ToString(num / PointNameType.Lower.Length)));
+				int letter = index % PointNameType.Lower.Length;
+				text = ((index / PointNameType.Lower.Length == 0) ? PointNameType.Lower[letter] : (PointNameType.Lower[letter] + Convert.ToString(index / PointNameType.Lower.Length)));
 			}
 			return this.Prefix + text + this.Suffix;
 		}
