@@ -38,7 +38,7 @@ namespace KtimaDGM
                 throw new Exception("Already Marked");
             }
             // The document lock covers the layer creation and every append below.
-            using (var ldoc = Active.Document.LockDocument())
+            using (Active.Document.LockDocument())
             {
                 Active.CreateLayer(markedLayer, Color.FromColorIndex(ColorMethod.ByAci, 1), LineWeight.LineWeight100);
 
@@ -65,7 +65,7 @@ namespace KtimaDGM
                             // point in X and Y; a point with no such label gets no circle.
                             if (dbTexts.Any(x => new Coordinate(x.Position.X, x.Position.Y).Equals2D(new Coordinate(((DBPoint)item).Position.X, ((DBPoint)item).Position.Y), 0.001)))
                             {
-                                var text = dbTexts.Where(x => new Coordinate(x.Position.X, x.Position.Y).Equals2D(new Coordinate(((DBPoint)item).Position.X, ((DBPoint)item).Position.Y), 0.001)).ToList()
+                                var text = dbTexts.Where(x => new Coordinate(x.Position.X, x.Position.Y).Equals2D(new Coordinate(((DBPoint)item).Position.X, ((DBPoint)item).Position.Y), 0.001))
                                     .FirstOrDefault();
 
                                 Circle circle = new Circle();

@@ -233,7 +233,6 @@ namespace KtimaDGM
             var toGeom = Active.LowConverter;
             var toDwg = Active.LowReverseConverter;
             List<IGeometry> geometryList = new List<IGeometry>();
-            List<IGeometry> CurveAsGeometryList = new List<IGeometry>();
             var layer = string.Join(",", layers);
             var fil = new SelectionFilter(new TypedValue[]
            {
@@ -285,7 +284,7 @@ namespace KtimaDGM
                         {
                             var ent = (Entity)item.GetObject(OpenMode.ForRead);
 
-                            geometry = toGeom.GetGeometry((Entity)item.GetObject(OpenMode.ForRead));
+                            geometry = toGeom.GetGeometry(ent);
                             var coos = geometry.Coordinates;
                             // If the last two coordinates are equal, the last one is dropped. For
                             // example, A,B,C,C becomes A,B,C before the ring is built.
@@ -353,7 +352,7 @@ namespace KtimaDGM
                                             if (MustFormPolygon && (intersection.Touches(geom1) && intersection.Touches(geom2)))
 
                                             {
-                                                isOk = isOk;
+                                                // Allowed: nothing is marked.
                                             }
                                             else if (MustFormPolygon)
                                             {
@@ -363,11 +362,6 @@ namespace KtimaDGM
                                                     ToMarkNamedLayer(pt1, $"Marksfor{layer.Replace(",", "-")}");
                                                     isOk = false;
                                                 }
-                                            }
-                                            else
-                                            {
-
-                                                isOk = isOk;
                                             }
                                         }
                                         else
@@ -383,7 +377,6 @@ namespace KtimaDGM
                                                     isOk = false;
                                                 }
                                             }
-                                            isOk = isOk;
                                         }
 
 
@@ -412,11 +405,6 @@ namespace KtimaDGM
                                                     isOk = false;
                                                 }
 
-                                                else
-                                                {
-                                                    isOk = isOk;
-                                                }
-
                                             }
 
                                         }
@@ -430,11 +418,6 @@ namespace KtimaDGM
                                                     var ln = toDwg.GetPolyline(((IPolygon)geom).ExteriorRing);
                                                     ToMarkNamedLayer(ln, $"Marksfor{layer.Replace(",", "-")}");
                                                     isOk = false;
-                                                }
-
-                                                else
-                                                {
-                                                    isOk = isOk;
                                                 }
 
                                             }
@@ -459,18 +442,11 @@ namespace KtimaDGM
 
                                     // Two text points at the same place fail the check only when
                                     // their strings are equal. No marker is drawn for this case.
-                                    var item = (ObjectId)geom1.UserData;
-                                    var item2 = (ObjectId)geom2.UserData;
-                                    string geom2Text = null;
                                     var text1 = createText(geom1);
-                                    geom2Text = createText(geom2);
-                                    if (text1 == geom2Text)
+                                    var text2 = createText(geom2);
+                                    if (text1 == text2)
                                     {
                                         isOk = false;
-                                    }
-                                    else
-                                    {
-                                        isOk = isOk;
                                     }
 
                                 }
@@ -505,8 +481,8 @@ namespace KtimaDGM
                             {
                                 danglesLn.Add(((IPolygon)poly).ExteriorRing);
                             }
-                            var danglesInit = CleanupOperations.BreakCrossing(danglesLn.ToList().Cast<ILineString>().ToList<ILineString>());
-                            var (danglesResult, errors) = getDangles(danglesInit.Select(x => x.ToGeometry(Active.LowGeometryFactory)).ToList().Cast<ILineString>().ToList());
+                            var danglesInit = CleanupOperations.BreakCrossing(danglesLn);
+                            var (danglesResult, errors) = getDangles(danglesInit.Select(x => x.ToGeometry(Active.LowGeometryFactory)).ToList());
                             // Lines the polygonizer refused are listed by coordinates. They also
                             // make the check fail.
                             if (danglesResult != null && errors.Count > 0)
@@ -532,10 +508,6 @@ namespace KtimaDGM
                                         }
                                     }
                                     isOk = false;
-                                }
-                                else
-                                {
-                                    isOk = isOk;
                                 }
                             }
 
@@ -679,12 +651,7 @@ namespace KtimaDGM
         public (List<ILineString>, List<string>) getDangles(List<ILineString> geometries)
         {
 
-            List<IGeometry> geometriesTemp = new List<IGeometry>();
-
-
-
-
-            var nodeNoder = new NetTopologySuite.Operation.Polygonize.Polygonizer();
+            var polygonizer = new NetTopologySuite.Operation.Polygonize.Polygonizer();
             var errors = new List<string>();
 
             if (geometries.Count() == 0) return (null, null);
@@ -696,9 +663,9 @@ namespace KtimaDGM
 
                 try
                 {
-                    nodeNoder.Add(g);
+                    polygonizer.Add(g);
                 }
-                catch (Exception ss)
+                catch (Exception)
                 {
                     errors.Add(string.Join(" ", (object[])g.Coordinates));
                 }
@@ -706,7 +673,7 @@ namespace KtimaDGM
 
 
             }
-            return (nodeNoder.GetDangles().ToList(), errors);
+            return (polygonizer.GetDangles().ToList(), errors);
 
 
         }
@@ -823,19 +790,19 @@ namespace KtimaDGM
         public static KthmClass FromString(string str)
         {
 
-            var drawing = str.Split(new char[] { ';' });
-            var layers = drawing[0].Split(new char[] { ',' }).ToList();
+            var fields = str.Split(new char[] { ';' });
+            var layers = fields[0].Split(new char[] { ',' }).ToList();
             KthmClass.PolylineAcceptEnum polylineAccept;
             // The enum name is matched case-sensitively.
-            Enum.TryParse(drawing[1], out polylineAccept);
+            Enum.TryParse(fields[1], out polylineAccept);
             bool acceptText = false;
-            bool.TryParse(drawing[2], out acceptText);
+            bool.TryParse(fields[2], out acceptText);
             bool acceptOtherEntities = false;
-            bool.TryParse(drawing[3], out acceptOtherEntities);
+            bool.TryParse(fields[3], out acceptOtherEntities);
             bool mustFormPolygon = false;
-            bool.TryParse(drawing[4], out mustFormPolygon);
+            bool.TryParse(fields[4], out mustFormPolygon);
             bool acceptPoint = false;
-            bool.TryParse(drawing[5], out acceptPoint);
+            bool.TryParse(fields[5], out acceptPoint);
             return KthmClass.Create(layers, polylineAccept, acceptText, acceptOtherEntities, mustFormPolygon, acceptPoint);
 
 

@@ -144,7 +144,7 @@ namespace KtimaDGM.UI
         /// returned as the second item; otherwise the encoding given is returned.
         /// </summary>
         private (string, string) TestForShpEncoding(string filePath, string shpEncoding = "") {
-            (string errorMessage, string _encoding) = ("", shpEncoding);
+            (string errorMessage, string givenEncoding) = ("", shpEncoding);
             var mess = "Μη έγκυρο";
             var result = false;
             (result, shpEncoding) = FindValidEncoding(filePath, shpEncoding, errorMessage, result);
@@ -155,7 +155,7 @@ namespace KtimaDGM.UI
                 paramsCpg = shpEncoding;
                 return (mess, shpEncoding);
             }
-            return (mess, _encoding);
+            return (mess, givenEncoding);
         }
 
         /// <summary>
@@ -163,21 +163,21 @@ namespace KtimaDGM.UI
         /// first one that Dasika.ShpTest accepts is returned with true. If none is accepted, the
         /// result is false with ibm737. The values passed in are overwritten before they are read.
         /// </summary>
-        private (bool,string) FindValidEncoding(string filePath, string shpEncoding, string errorMessage, bool mess) {
+        private (bool,string) FindValidEncoding(string filePath, string shpEncoding, string errorMessage, bool isValid) {
             shpEncoding = "windows-1253";
-            mess = Dasika.ShpTest(filePath, out errorMessage, shpEncoding);
-            if (!mess) {
+            isValid = Dasika.ShpTest(filePath, out errorMessage, shpEncoding);
+            if (!isValid) {
                 shpEncoding = "utf-8";
-                mess = Dasika.ShpTest(filePath, out errorMessage, shpEncoding);
-                if (!mess) {
+                isValid = Dasika.ShpTest(filePath, out errorMessage, shpEncoding);
+                if (!isValid) {
                     shpEncoding = "ibm737";
-                    mess = Dasika.ShpTest(filePath, out errorMessage, shpEncoding);
+                    isValid = Dasika.ShpTest(filePath, out errorMessage, shpEncoding);
                 }
-                if (!mess) {
-                    mess = Dasika.ShpTest(filePath, out errorMessage, shpEncoding);
+                if (!isValid) {
+                    isValid = Dasika.ShpTest(filePath, out errorMessage, shpEncoding);
                 }
             }
-            return (mess, shpEncoding);
+            return (isValid, shpEncoding);
         }
         #endregion Εγκυρότητα Encoding
         #region Unique keys for layers recognition
@@ -217,10 +217,8 @@ namespace KtimaDGM.UI
         /// <param name="e"></param>
         private void cmbShpEncoding_SelectedIndexChanged(object sender, EventArgs e)
         {
-            var _validEncodings = ShapefileUtil.GetEncodings();
-            
             var cbx = (ComboBox)sender;
-            var selectedItem = (object)cbx.SelectedValue;
+            var selectedItem = cbx.SelectedValue;
             // A null selection is turned into an empty string so it can be compared with paramsCpg
             // as a string.
             if (selectedItem == null || selectedItem == "")
