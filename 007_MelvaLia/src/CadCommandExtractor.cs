@@ -20,7 +20,7 @@ namespace MelvaLia
             // this process.
             using var module = ModuleDefMD.Load(installationDllPath, ModuleDef.CreateModuleContext());
             var classes = module.GetTypes().Where(cls => ClassIsCommandContainer(cls));
-            var methods = classes.SelectMany(cls => cls.Methods).Where(m => MethodIsCadCommand(m)).Select(m => m).ToList();
+            var methods = classes.SelectMany(cls => cls.Methods).Where(m => MethodIsCadCommand(m)).ToList();
 
             var commands = new List<string>();
             foreach (var method in methods)

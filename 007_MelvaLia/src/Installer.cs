@@ -145,8 +145,7 @@ namespace MelvaLia
 
                 if (File.Exists(txtPath))
                 {
-                    var txtsPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), productName + ".txt");
-                    foreach (var line in File.ReadLines(txtsPath))
+                    foreach (var line in File.ReadLines(txtPath))
                     {
                         if (line != "")
                         {
@@ -177,7 +176,7 @@ namespace MelvaLia
 
                     // The list is deleted only after every line has been processed, so an
                     // exception leaves it in place.
-                    File.Delete(txtsPath);
+                    File.Delete(txtPath);
 
                 }
         }

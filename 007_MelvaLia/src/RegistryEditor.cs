@@ -20,8 +20,7 @@ namespace MelvaLia
                 // result is not cached, so it is read again on each access.
                 if (_commandsNames.Count == 0)
                 {
-                    string dllPath = Path.Combine(_dllInfo.DllInstallationPath);
-                    _commandsNames = CadCommandExtractor.GetCommands(dllPath).ToList();
+                    _commandsNames = CadCommandExtractor.GetCommands(_dllInfo.DllInstallationPath).ToList();
                 }
                 return _commandsNames;
             }
@@ -270,7 +269,7 @@ namespace MelvaLia
 
                     // The results are lazy sequences, so registry reads run only when the caller
                     // enumerates them.
-                    pathSubKeysToRegistryApplications = pathSubKeysToRegistryApplications.Concat(pathSubKeysM ?? Enumerable.Empty<string>());
+                    pathSubKeysToRegistryApplications = pathSubKeysToRegistryApplications.Concat(pathSubKeysM);
                 }
 
                 return pathSubKeysToRegistryApplications;
@@ -324,7 +323,7 @@ namespace MelvaLia
                     var pathSubKeysM = releasKeysM.SelectMany(r => GetZwcadApplicationsReleaseSubKey(r,
                         _zwcadMRegistryRoot));
 
-                    pathSubKeysToRegistryApplications = pathSubKeysToRegistryApplications.Concat(pathSubKeysM ?? Enumerable.Empty<string>());
+                    pathSubKeysToRegistryApplications = pathSubKeysToRegistryApplications.Concat(pathSubKeysM);
                 }
                 return pathSubKeysToRegistryApplications;
             }
@@ -336,12 +335,12 @@ namespace MelvaLia
         {
             // Values are written in the product key itself: the loader path, the load flags and
             // MANAGED=1.
-            using var productPath = _regCurrentUser.CreateSubKey(pluginPath);
-            productPath.SetValue(_dllInfo.ProductName, _dllInfo.ProductName);
-            productPath.SetValue("LOADCTRLS", _dllInfo.LOADCTRLS, RegistryValueKind.DWord);
-            productPath.SetValue("MANAGED", 1, RegistryValueKind.DWord);
-            productPath.SetValue("DESCRIPTION", _dllInfo.ProductName);
-            productPath.SetValue("LOADER", _dllInfo.DllInstallationPath);
+            using var productKey = _regCurrentUser.CreateSubKey(pluginPath);
+            productKey.SetValue(_dllInfo.ProductName, _dllInfo.ProductName);
+            productKey.SetValue("LOADCTRLS", _dllInfo.LOADCTRLS, RegistryValueKind.DWord);
+            productKey.SetValue("MANAGED", 1, RegistryValueKind.DWord);
+            productKey.SetValue("DESCRIPTION", _dllInfo.ProductName);
+            productKey.SetValue("LOADER", _dllInfo.DllInstallationPath);
 
             var commandKeySubPath = Path.Combine(pluginPath, "Commands");
             using var commandKey = _regCurrentUser.CreateSubKey(commandKeySubPath);

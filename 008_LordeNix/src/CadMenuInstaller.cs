@@ -147,7 +147,7 @@ namespace LordeNix
             {
                 string dllPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
-                DirectoryInfo info = new DirectoryInfo(Path.Combine(dllPath));
+                DirectoryInfo info = new DirectoryInfo(dllPath);
 
                 // The product is detected by the name of the folder holding the executing
                 // assembly: a folder starting with "ProgeCAD" means ProgeCAD, and anything else is
@@ -426,7 +426,6 @@ namespace LordeNix
         private void CopyCuixToSupportPath(string menuFilePath, string commandName, string version = "", string cadType = "")
         {
 
-            string productName = _productName;
             Type client = GetClientType(version, cadType);
 
             string[] supportPath = null;
@@ -460,21 +459,21 @@ namespace LordeNix
                 // Climbs three folders above the first support path and takes that folder's name.
                 // It is compared against "ZWCAD" and "PSOFT" below to pick the cuix file name and
                 // whether icons are copied into the support folder.
-                string suppath = new DirectoryInfo(Path.GetDirectoryName(Path.Combine(path, "..\\..\\..\\"))).Name;
+                string cadFolderName = new DirectoryInfo(Path.GetDirectoryName(Path.Combine(path, "..\\..\\..\\"))).Name;
 
-                string cuiName = productName + ".cuix";
+                string cuiName = _productName + ".cuix";
 
-                if (suppath.Equals("ZWCAD"))
+                if (cadFolderName.Equals("ZWCAD"))
                 {
-                    cuiName = productName + "ZW.cuix";
+                    cuiName = _productName + "ZW.cuix";
                 }
 
-                if (suppath.Equals("PSOFT"))
+                if (cadFolderName.Equals("PSOFT"))
                 {
                     // Version 20.0 of the PSOFT family takes the older .cui format instead of
                     // .cuix.
                     if (version == "20.0")
-                        cuiName = productName + ".cui";
+                        cuiName = _productName + ".cui";
 
                     // For PSOFT these icon copies run once here and again below. Each call deletes
                     // the existing png files in the target first, so repeating them is harmless.
@@ -488,7 +487,7 @@ namespace LordeNix
 
                 // PSOFT support paths are not recorded. In the same way, GetUserCuiPath skips
                 // recording for the ProgeCAD prefix.
-                if (!suppath.Equals("PSOFT"))
+                if (!cadFolderName.Equals("PSOFT"))
                 {
                     WriteSupportCuiPath(Path.Combine(path, cuiName));
                 }
